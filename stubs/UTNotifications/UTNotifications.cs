@@ -1,0 +1,72 @@
+// Stand-in for UTNotifications (local notifications): posted ones are logged, scheduled ones kept in a list.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace UTNotifications
+{
+	public class Manager
+	{
+		public class ScheduledNotification
+		{
+			public DateTime when;
+			/// <summary>Repeat interval in seconds; 0 for a one-off.</summary>
+			public int intervalSeconds;
+			public string title, text;
+			public int id;
+		}
+
+		static Manager instance;
+		public static Manager Instance { get { return instance ?? (instance = new Manager()); } }
+
+		public readonly List<ScheduledNotification> Scheduled = new List<ScheduledNotification>();
+		bool enabled = true;
+
+		public bool Initialize(bool willHandleReceivedNotifications, int startId = 0, bool incrementalId = false)
+		{
+			return true;
+		}
+
+		public void PostLocalNotification(string title, string text, int id, IDictionary<string, string> userData = null, string notificationProfile = null)
+		{
+			if(enabled) Debug.Log("Notification " + id + ": " + title + " - " + text);
+		}
+
+		public void ScheduleNotification(DateTime triggerDateTime, string title, string text, int id, IDictionary<string, string> userData = null, string notificationProfile = null)
+		{
+			ScheduleNotificationRepeating(triggerDateTime, 0, title, text, id, userData, notificationProfile);
+		}
+
+		/// <summary>Replaces any notification scheduled with the same id.</summary>
+		public void ScheduleNotificationRepeating(DateTime firstTriggerDateTime, int intervalSeconds, string title, string text, int id, IDictionary<string, string> userData = null, string notificationProfile = null)
+		{
+			Scheduled.RemoveAll(n => n.id == id);
+			Scheduled.Add(new ScheduledNotification { when = firstTriggerDateTime, intervalSeconds = intervalSeconds, title = title, text = text, id = id });
+		}
+
+		public void CancelAllNotifications()
+		{
+			Scheduled.Clear();
+		}
+
+		public void SetNotificationsEnabled(bool enabled)
+		{
+			this.enabled = enabled;
+		}
+
+		public bool NotificationsEnabled()
+		{
+			return enabled;
+		}
+	}
+
+	public class Settings
+	{
+		public enum ShowNotifications { WHEN_CLOSED_OR_IN_BACKGROUND, ALWAYS }
+
+		static Settings instance;
+		public static Settings Instance { get { return instance ?? (instance = new Settings()); } }
+
+		public ShowNotifications AndroidShowNotificationsMode;
+	}
+}

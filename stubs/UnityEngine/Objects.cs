@@ -1,0 +1,231 @@
+// Stands in for Unity's engine API: Object, GameObject, Component, Behaviour, MonoBehaviour.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public enum HideFlags { None = 0, HideAndDontSave = 61, DontSave = 52 }
+	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+	public enum Space { World, Self }
+
+	public class Object
+	{
+		static int nextId;
+		internal bool destroyed, keepOnLoad;
+		readonly int id = ++nextId;
+		string _name;
+		public HideFlags hideFlags;
+		public string name
+		{
+			get => this is Component c ? c.go?._name : _name;
+			set { if (this is Component c) c.go._name = value; else _name = value; }
+		}
+		public int GetInstanceID() => id;
+		public override string ToString() => name + " (" + GetType().FullName + ")";
+		public override bool Equals(object o) => ReferenceEquals(this, o) || (o == null && destroyed);
+		public override int GetHashCode() => id;
+		static bool Dead(Object o) => o is null || o.destroyed;
+		public static bool operator ==(Object a, Object b) => Dead(a) || Dead(b) ? Dead(a) && Dead(b) : ReferenceEquals(a, b);
+		public static bool operator !=(Object a, Object b) => !(a == b);
+		public static implicit operator bool(Object o) => !Dead(o);
+
+		public static void Destroy(Object obj) => Engine.ScheduleDestroy(obj, 0);
+		public static void Destroy(Object obj, float t) => Engine.ScheduleDestroy(obj, t);
+		public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
+		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Engine.DestroyNow(obj);
+		public static void DontDestroyOnLoad(Object obj) { if (obj is Component c) obj = c.go; if (obj != null) obj.keepOnLoad = true; }
+
+		public static Object Instantiate(Object original) => Engine.Instantiate(original, null, false, null);
+		public static Object Instantiate(Object original, Transform parent) => Engine.Instantiate(original, parent, false, null);
+		public static Object Instantiate(Object original, Transform parent, bool worldPositionStays) => Engine.Instantiate(original, parent, worldPositionStays, null);
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Engine.Instantiate(original, null, true, (position, rotation));
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Engine.Instantiate(original, parent, true, (position, rotation));
+		public static T Instantiate<T>(T original) where T : Object => (T)Engine.Instantiate(original, null, false, null);
+		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Engine.Instantiate(original, parent, false, null);
+		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Engine.Instantiate(original, parent, worldPositionStays, null);
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Engine.Instantiate(original, null, true, (position, rotation));
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Engine.Instantiate(original, parent, true, (position, rotation));
+
+		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
+		public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
+		public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
+		public static Object[] FindObjectsOfType(Type type)
+		{
+			var r = new List<Object>();
+			foreach (var go in Engine.objects)
+			{
+				if (go.destroyed || !go.activeInHierarchy || go.IsAsset) continue;
+				if (type.IsInstanceOfType(go)) r.Add(go);
+				foreach (var c in go.comps) if (!c.destroyed && type.IsInstanceOfType(c)) r.Add(c);
+			}
+			return r.ToArray();
+		}
+	}
+
+	public sealed class GameObject : Object
+	{
+		internal readonly List<Component> comps = new List<Component>();
+		internal Transform tr;
+		internal bool asset, self = true;
+		string _tag = "Untagged";
+		public int layer;
+		public bool isStatic;
+
+		public GameObject() : this("New Game Object") { }
+		public GameObject(string name, params Type[] components)
+		{
+			this.name = name;
+			asset = Engine.building > 0;
+			tr = new Transform();
+			tr.go = this;
+			comps.Add(tr);
+			if (!asset) Engine.objects.Add(this);
+			foreach (var t in components) AddComponent(t);
+		}
+
+		public GameObject gameObject => this;
+		public Transform transform => tr;
+		public string tag { get => _tag; set => _tag = value ?? "Untagged"; }
+		public bool CompareTag(string t) => _tag == t;
+		public bool activeSelf => self;
+		public bool activeInHierarchy => self && (tr.parent == null || tr.parent.go.activeInHierarchy);
+		[Obsolete] public bool active { get => activeInHierarchy; set => SetActive(value); }
+		internal bool IsAsset { get { for (var t = tr; t != null; t = t.parent) if (t.go.asset) return true; return false; } }
+		internal bool Live => !destroyed && !IsAsset && activeInHierarchy;
+
+		public void SetActive(bool value)
+		{
+			if (self == value || destroyed) return;
+			bool was = Live;
+			self = value;
+			bool now = Live;
+			if (!was && now) Engine.Activate(this);
+			else if (was && !now) Engine.Deactivate(this);
+		}
+
+		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+		public Component AddComponent(Type type) => Engine.AddComponent(this, type, true);
+
+		public T GetComponent<T>() { foreach (var c in comps) if (c is T t && !c.destroyed) return t; return default; }
+		public Component GetComponent(Type type) { foreach (var c in comps) if (type.IsInstanceOfType(c) && !c.destroyed) return c; return null; }
+		public Component GetComponent(string type) { foreach (var c in comps) if (c.GetType().Name == type && !c.destroyed) return c; return null; }
+		public T[] GetComponents<T>() => comps.Where(c => !c.destroyed).OfType<T>().ToArray();
+		public void GetComponents<T>(List<T> result) { result.Clear(); result.AddRange(GetComponents<T>()); }
+		public Component[] GetComponents(Type type) => comps.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
+		public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
+		public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+		public Component GetComponentInChildren(Type type) => GetComponentsInChildren(type, false).FirstOrDefault();
+		public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
+		public T[] GetComponentsInChildren<T>(bool includeInactive) { var r = new List<T>(); Collect(r, includeInactive); return r.ToArray(); }
+		public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { result.Clear(); Collect(result, includeInactive); }
+		public void GetComponentsInChildren<T>(List<T> result) { result.Clear(); Collect(result, false); }
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => GetComponentsInChildren<Component>(includeInactive).Where(type.IsInstanceOfType).ToArray();
+		void Collect<T>(List<T> r, bool inactive)
+		{
+			if (!inactive && !self) return;
+			foreach (var c in comps) if (c is T t && !c.destroyed) r.Add(t);
+			foreach (var ch in tr.children.ToArray()) ch.go.Collect(r, inactive);
+		}
+		public T GetComponentInParent<T>() { for (var t = tr; t != null; t = t.parent) { var c = t.go.GetComponent<T>(); if (c != null) return c; } return default; }
+		public Component GetComponentInParent(Type type) { for (var t = tr; t != null; t = t.parent) { var c = t.go.GetComponent(type); if (c != null) return c; } return null; }
+		public T[] GetComponentsInParent<T>(bool includeInactive = false) { var r = new List<T>(); for (var t = tr; t != null; t = t.parent) r.AddRange(t.go.GetComponents<T>()); return r.ToArray(); }
+
+		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		{
+			if (!Engine.SendToObject(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
+				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+		}
+		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
+		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.DontRequireReceiver)
+		{
+			if (!self) return;
+			Engine.SendToObject(this, methodName, value);
+			foreach (var ch in tr.children.ToArray()) ch.go.BroadcastMessage(methodName, value, options);
+		}
+		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.DontRequireReceiver)
+		{
+			for (var t = tr; t != null; t = t.parent) Engine.SendToObject(t.go, methodName, value);
+		}
+
+		public static GameObject Find(string name) => Engine.objects.FirstOrDefault(g => g.Live && g.name == name);
+		public static GameObject FindWithTag(string tag) => Engine.objects.FirstOrDefault(g => g.Live && g.tag == tag);
+		public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
+		public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.objects.Where(g => g.Live && g.tag == tag).ToArray();
+	}
+
+	public class Component : Object
+	{
+		internal GameObject go;
+		internal bool awoken, live, started;
+		public GameObject gameObject => go;
+		public Transform transform => go?.tr;
+		public string tag { get => go.tag; set => go.tag = value; }
+		public bool CompareTag(string t) => go.CompareTag(t);
+		public T GetComponent<T>() => go.GetComponent<T>();
+		public Component GetComponent(Type type) => go.GetComponent(type);
+		public Component GetComponent(string type) => go.GetComponent(type);
+		public T[] GetComponents<T>() => go.GetComponents<T>();
+		public void GetComponents<T>(List<T> result) => go.GetComponents(result);
+		public Component[] GetComponents(Type type) => go.GetComponents(type);
+		public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
+		public T GetComponentInChildren<T>(bool includeInactive) => go.GetComponentInChildren<T>(includeInactive);
+		public Component GetComponentInChildren(Type type) => go.GetComponentInChildren(type);
+		public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
+		public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
+		public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) => go.GetComponentsInChildren(includeInactive, result);
+		public void GetComponentsInChildren<T>(List<T> result) => go.GetComponentsInChildren(result);
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => go.GetComponentsInChildren(type, includeInactive);
+		public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
+		public Component GetComponentInParent(Type type) => go.GetComponentInParent(type);
+		public T[] GetComponentsInParent<T>(bool includeInactive = false) => go.GetComponentsInParent<T>(includeInactive);
+		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.SendMessage(methodName, value, options);
+		public void SendMessage(string methodName, SendMessageOptions options) => go.SendMessage(methodName, null, options);
+		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.DontRequireReceiver) => go.BroadcastMessage(methodName, value, options);
+		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.DontRequireReceiver) => go.SendMessageUpwards(methodName, value, options);
+	}
+
+	public class Behaviour : Component
+	{
+		bool _enabled = true;
+		public bool enabled
+		{
+			get => _enabled;
+			set
+			{
+				if (_enabled == value) return;
+				_enabled = value;
+				if (go == null || !awoken || !go.Live) return;
+				if (value && !live) { live = true; Engine.Message(this, "OnEnable"); }
+				else if (!value && live) { live = false; Engine.Message(this, "OnDisable"); }
+			}
+		}
+		public bool isActiveAndEnabled => _enabled && go != null && go.Live;
+	}
+
+	public class MonoBehaviour : Behaviour
+	{
+		public bool useGUILayout = true;
+		public static void print(object message) => Debug.Log(message);
+
+		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
+		public Coroutine StartCoroutine(string methodName, object value = null)
+		{
+			var m = Engine.FindMethod(GetType(), methodName);
+			var r = m?.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null) as IEnumerator;
+			return r == null ? null : StartCoroutine(r);
+		}
+		public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(this, c => c.Root == routine);
+		public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(this, c => c == routine);
+		public void StopCoroutine(string methodName) => Engine.StopCoroutines(this, c => c.Method == methodName);
+		public void StopAllCoroutines() => Engine.StopCoroutines(this, c => true);
+
+		public void Invoke(string methodName, float time) => Engine.invokes.Add(new Engine.Invocation { mb = this, method = methodName, at = Time.time + time, repeat = -1 });
+		public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.invokes.Add(new Engine.Invocation { mb = this, method = methodName, at = Time.time + time, repeat = repeatRate });
+		public void CancelInvoke() => Engine.invokes.RemoveAll(i => i.mb == (object)this);
+		public void CancelInvoke(string methodName) => Engine.invokes.RemoveAll(i => i.mb == (object)this && i.method == methodName);
+		public bool IsInvoking() => Engine.invokes.Any(i => i.mb == (object)this);
+		public bool IsInvoking(string methodName) => Engine.invokes.Any(i => i.mb == (object)this && i.method == methodName);
+	}
+}

@@ -1,0 +1,316 @@
+// Stands in for Unity's engine API: coroutine yields, Time, Input, Debug, Application, PlayerPrefs, Screen, attributes.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+
+namespace UnityEngine
+{
+	public class YieldInstruction { }
+	public sealed class Coroutine : YieldInstruction
+	{
+		internal MonoBehaviour owner;
+		internal IEnumerator Root;
+		internal string Method;
+		internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
+		internal bool done;
+		internal int started;
+		internal float until;
+		internal Coroutine waitFor;
+		internal Coroutine() { }
+	}
+	public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
+	public sealed class WaitForEndOfFrame : YieldInstruction { }
+	public sealed class WaitForFixedUpdate : YieldInstruction { }
+	public abstract class CustomYieldInstruction : IEnumerator
+	{
+		public abstract bool keepWaiting { get; }
+		public object Current => null;
+		public bool MoveNext() => keepWaiting;
+		public void Reset() { }
+	}
+	public sealed class WaitForSecondsRealtime : CustomYieldInstruction
+	{
+		readonly float end;
+		public WaitForSecondsRealtime(float time) { end = Time.unscaledTime + time; }
+		public override bool keepWaiting => Time.unscaledTime < end;
+	}
+	public sealed class WaitUntil : CustomYieldInstruction { readonly Func<bool> f; public WaitUntil(Func<bool> f) { this.f = f; } public override bool keepWaiting => !f(); }
+	public sealed class WaitWhile : CustomYieldInstruction { readonly Func<bool> f; public WaitWhile(Func<bool> f) { this.f = f; } public override bool keepWaiting => f(); }
+	/// <summary>Loads are done at once.</summary>
+	public class AsyncOperation : YieldInstruction
+	{
+		public bool isDone => true;
+		public float progress => 1f;
+		public int priority;
+		public bool allowSceneActivation = true;
+	}
+
+	public static class Time
+	{
+		public static float time { get; private set; }
+		public static float deltaTime { get; private set; }
+		public static float unscaledTime { get; private set; }
+		public static float unscaledDeltaTime { get; private set; }
+		public static float realtimeSinceStartup => unscaledTime;
+		public static float timeSinceLevelLoad => time;
+		public static float smoothDeltaTime => deltaTime;
+		public static float fixedTime => time;
+		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float maximumDeltaTime { get; set; } = 1f / 3f;
+		public static int frameCount { get; private set; }
+		public static float timeScale { get; set; } = 1f;
+		internal static void Advance(float dt)
+		{
+			frameCount++;
+			unscaledDeltaTime = dt; unscaledTime += dt;
+			deltaTime = dt * timeScale; time += deltaTime;
+		}
+		internal static void Reset() { time = deltaTime = unscaledTime = unscaledDeltaTime = 0; frameCount = 0; timeScale = 1; }
+	}
+
+	public enum KeyCode
+	{
+		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+		UpArrow = 273, DownArrow, RightArrow, LeftArrow, Menu = 319, Mouse0 = 323, Mouse1, Mouse2
+	}
+
+	/// <summary>Mouse and keys from the host or tests: SetMouse and PressKey take effect on the next Engine.Step.</summary>
+	public static class Input
+	{
+		static bool pressed, down, up, nextPressed, nextDown, nextUp;
+		static HashSet<KeyCode> keys = new HashSet<KeyCode>(), nextKeys = new HashSet<KeyCode>();
+		public static Vector3 mousePosition { get; private set; }
+		public static bool multiTouchEnabled { get; set; }
+		public static bool mousePresent => true;
+		public static bool anyKeyDown => down || keys.Count > 0;
+		public static bool GetMouseButtonDown(int button) => button == 0 && down;
+		public static bool GetMouseButton(int button) => button == 0 && pressed;
+		public static bool GetMouseButtonUp(int button) => button == 0 && up;
+		public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
+		public static bool GetKeyUp(KeyCode key) => keys.Contains(key);
+		public static bool GetKey(KeyCode key) => keys.Contains(key);
+		public static int touchCount => 0;
+
+		/// <summary>Moves the mouse; a change of pressed gives GetMouseButtonDown/Up on the next frame.</summary>
+		public static void SetMouse(Vector3 screenPos, bool pressed)
+		{
+			mousePosition = screenPos;
+			if (pressed && !nextPressed) nextDown = true;
+			if (!pressed && nextPressed) nextUp = true;
+			nextPressed = pressed;
+		}
+		/// <summary>GetKeyDown(k) is true during the next frame only.</summary>
+		public static void PressKey(KeyCode k) => nextKeys.Add(k);
+		internal static void BeginFrame()
+		{
+			pressed = nextPressed; down = nextDown; up = nextUp; nextDown = nextUp = false;
+			(keys, nextKeys) = (nextKeys, keys);
+		}
+		internal static void EndFrame() { down = up = false; keys.Clear(); }
+		internal static void Reset() { EndFrame(); pressed = nextPressed = nextDown = nextUp = false; nextKeys.Clear(); mousePosition = Vector3.zero; }
+	}
+
+	public enum LogType { Error, Assert, Warning, Log, Exception }
+
+	public static class Debug
+	{
+		public static bool isDebugBuild => true;
+		public static bool developerConsoleVisible { get; set; }
+		static readonly object gate = new object();
+		public static void Log(object message) => Write(LogType.Log, message);
+		public static void Log(object message, Object context) => Write(LogType.Log, message);
+		public static void LogWarning(object message) => Write(LogType.Warning, message);
+		public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
+		public static void LogError(object message) => Write(LogType.Error, message);
+		public static void LogError(object message, Object context) => Write(LogType.Error, message);
+		public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
+		public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
+		public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
+		public static void LogException(Exception e) => Write(LogType.Exception, e.GetType().Name + ": " + e.Message, e.StackTrace ?? "");
+		public static void LogException(Exception e, Object context) => LogException(e);
+		public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
+		public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
+		public static void DrawLine(Vector3 a, Vector3 b) { }
+		public static void DrawLine(Vector3 a, Vector3 b, Color c, float d = 0) { }
+		public static void Break() { }
+
+		static void Write(LogType type, object message, string stack = null)
+		{
+			string text = message?.ToString() ?? "Null";
+			if (stack == null) stack = type == LogType.Log ? "" : Environment.StackTrace;
+			lock (gate)
+			{
+				Console.Out.WriteLine(type == LogType.Log ? text : type + ": " + text + (type == LogType.Exception ? "\n" + stack : ""));
+				Application.Raise(text, stack, type);
+			}
+		}
+	}
+
+	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+	public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown, Hungarian = 18 }
+	public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
+	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
+	public static class Application
+	{
+		public delegate void LogCallback(string condition, string stackTrace, LogType type);
+		public static event LogCallback logMessageReceived;
+		public static bool isEditor => false;
+		public static bool isPlaying => true;
+		public static bool isMobilePlatform => platform == RuntimePlatform.IPhonePlayer || platform == RuntimePlatform.Android;
+		/// <summary>Settable for the host and tests; a desktop player by default.</summary>
+		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
+		public static SystemLanguage systemLanguage { get; set; } = FromCulture();
+		public static string version = "1.0", productName = "Game", companyName = "Studio", identifier = "com.studio.game", unityVersion = "5.6.0f3";
+		public static string bundleIdentifier => identifier;
+		public static int targetFrameRate = 30;
+		public static bool runInBackground;
+		public static ThreadPriority backgroundLoadingPriority = ThreadPriority.Normal;
+		public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
+		/// <summary>GAME_DATA_PATH overrides the folder.</summary>
+		public static string persistentDataPath
+		{
+			get
+			{
+				var p = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
+				if (string.IsNullOrEmpty(p)) p = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), companyName, productName);
+				if (p != madePath) { Directory.CreateDirectory(p); madePath = p; }
+				return p;
+			}
+		}
+		static string madePath;
+		public static string temporaryCachePath => Path.GetTempPath();
+		public static string dataPath => AppContext.BaseDirectory;
+		public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+		public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
+		public static void Quit() { Debug.Log("Application.Quit"); Engine.QuitRequested = true; }
+
+		public static int loadedLevel { get; private set; }
+		public static string loadedLevelName => loadedLevel < Engine.SceneNames.Length ? Engine.SceneNames[loadedLevel] : "";
+		public static int levelCount => Engine.SceneNames.Length;
+		public static void LoadLevel(string name) => LoadLevel(Math.Max(0, Array.IndexOf(Engine.SceneNames, name)));
+		public static void LoadLevel(int index) { Engine.DestroyScene(); loadedLevel = index; Engine.SceneBuilder?.Invoke(index); }
+		public static void LoadLevelAdditive(int index) => Engine.SceneBuilder?.Invoke(index);
+		public static AsyncOperation LoadLevelAsync(int index) { LoadLevel(index); return new AsyncOperation(); }
+		public static AsyncOperation LoadLevelAdditiveAsync(int index) { LoadLevelAdditive(index); return new AsyncOperation(); }
+		public static AsyncOperation LoadLevelAdditiveAsync(string name) => LoadLevelAdditiveAsync(Math.Max(0, Array.IndexOf(Engine.SceneNames, name)));
+
+		static bool raising;
+		internal static void Raise(string condition, string stack, LogType type)
+		{
+			if (raising) return;
+			raising = true;
+			try { logMessageReceived?.Invoke(condition, stack, type); }
+			catch (Exception e) { Console.Error.WriteLine("logMessageReceived handler failed: " + e); }
+			finally { raising = false; }
+		}
+		internal static void Reset() { loadedLevel = 0; logMessageReceived = null; }
+		static SystemLanguage FromCulture()
+		{
+			switch (CultureInfo.CurrentUICulture.TwoLetterISOLanguageName)
+			{
+				case "es": return SystemLanguage.Spanish;
+				case "fr": return SystemLanguage.French;
+				case "de": return SystemLanguage.German;
+				case "it": return SystemLanguage.Italian;
+				case "pt": return SystemLanguage.Portuguese;
+				case "ru": return SystemLanguage.Russian;
+				case "ja": return SystemLanguage.Japanese;
+				case "ko": return SystemLanguage.Korean;
+				case "zh": return SystemLanguage.Chinese;
+				default: return SystemLanguage.English;
+			}
+		}
+	}
+
+	/// <summary>Kept in a file under Application.persistentDataPath, written on every change.</summary>
+	public static class PlayerPrefs
+	{
+		static Dictionary<string, string> data;
+		static string loadedFrom;
+		static string File => Path.Combine(Application.persistentDataPath, "playerprefs.txt");
+		static Dictionary<string, string> D
+		{
+			get
+			{
+				var f = File;
+				if (data != null && loadedFrom == f) return data;
+				data = new Dictionary<string, string>(); loadedFrom = f;
+				if (System.IO.File.Exists(f))
+					foreach (var line in System.IO.File.ReadAllLines(f))
+					{
+						int i = line.IndexOf('\t');
+						if (i > 0) data[Unescape(line.Substring(0, i))] = Unescape(line.Substring(i + 1));
+					}
+				return data;
+			}
+		}
+		static string Escape(string s) => s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r");
+		static string Unescape(string s)
+		{
+			var sb = new System.Text.StringBuilder();
+			for (int i = 0; i < s.Length; i++)
+			{
+				if (s[i] != '\\' || i + 1 >= s.Length) { sb.Append(s[i]); continue; }
+				char c = s[++i]; sb.Append(c == 't' ? '\t' : c == 'n' ? '\n' : c == 'r' ? '\r' : c);
+			}
+			return sb.ToString();
+		}
+		static void Set(string key, string v) { D[key] = v; Save(); }
+		static bool Get(string key, char type, out string v) { v = null; if (!D.TryGetValue(key, out var s) || s.Length < 2 || s[0] != type) return false; v = s.Substring(2); return true; }
+		public static void SetInt(string key, int value) => Set(key, "i:" + value.ToString(CultureInfo.InvariantCulture));
+		public static void SetFloat(string key, float value) => Set(key, "f:" + value.ToString("R", CultureInfo.InvariantCulture));
+		public static void SetString(string key, string value) => Set(key, "s:" + value);
+		public static int GetInt(string key, int defaultValue = 0) => Get(key, 'i', out var v) ? int.Parse(v, CultureInfo.InvariantCulture) : defaultValue;
+		public static float GetFloat(string key, float defaultValue = 0) => Get(key, 'f', out var v) ? float.Parse(v, CultureInfo.InvariantCulture) : defaultValue;
+		public static string GetString(string key, string defaultValue = "") => Get(key, 's', out var v) ? v : defaultValue;
+		public static bool HasKey(string key) => D.ContainsKey(key);
+		public static void DeleteKey(string key) { if (D.Remove(key)) Save(); }
+		public static void DeleteAll() { D.Clear(); Save(); }
+		internal static void Reset() => data = null;
+		public static void Save()
+		{
+			var lines = new List<string>();
+			foreach (var kv in D) lines.Add(Escape(kv.Key) + "\t" + Escape(kv.Value));
+			System.IO.File.WriteAllLines(File, lines);
+		}
+	}
+
+	public static class Screen
+	{
+		public static int width { get; private set; } = 1080;
+		public static int height { get; private set; } = 1920;
+		public static float dpi => 440;
+		public static bool fullScreen = true;
+		public static int sleepTimeout;
+		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+	}
+	public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
+
+	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+	public sealed class RequireComponent : Attribute
+	{
+		public Type m_Type0, m_Type1, m_Type2;
+		public RequireComponent(Type t) { m_Type0 = t; }
+		public RequireComponent(Type t, Type t2) { m_Type0 = t; m_Type1 = t2; }
+		public RequireComponent(Type t, Type t2, Type t3) { m_Type0 = t; m_Type1 = t2; m_Type2 = t3; }
+	}
+	public class PropertyAttribute : Attribute { }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
+	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : PropertyAttribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
+	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class SpaceAttribute : PropertyAttribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class MultilineAttribute : PropertyAttribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : PropertyAttribute { public TextAreaAttribute() { } public TextAreaAttribute(int min, int max) { } }
+	[AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
+	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
+	[AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
+	[AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
+	[AttributeUsage(AttributeTargets.Method)] public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute { }
+}

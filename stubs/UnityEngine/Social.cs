@@ -1,0 +1,188 @@
+// Stands in for Unity's engine API: Social (the sign-in service; the local user authenticates, reports are kept in memory), WWW, Network, AndroidJava*.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Threading.Tasks;
+using UnityEngine.SocialPlatforms;
+
+namespace UnityEngine.SocialPlatforms
+{
+	public enum UserState { Online, OnlineAndAway, OnlineAndBusy, Offline, Playing }
+	public interface IUserProfile { string userName { get; } string id { get; } bool isFriend { get; } UserState state { get; } Texture2D image { get; } }
+	public interface ILocalUser : IUserProfile
+	{
+		void Authenticate(Action<bool> callback);
+		void Authenticate(Action<bool, string> callback);
+		void LoadFriends(Action<bool> callback);
+		IUserProfile[] friends { get; }
+		bool authenticated { get; }
+		bool underage { get; }
+	}
+	public interface IAchievement
+	{
+		void ReportProgress(Action<bool> callback);
+		string id { get; set; }
+		double percentCompleted { get; set; }
+		bool completed { get; }
+		bool hidden { get; }
+		DateTime lastReportedDate { get; }
+	}
+	public interface IScore
+	{
+		void ReportScore(Action<bool> callback);
+		string leaderboardID { get; set; }
+		long value { get; set; }
+		DateTime date { get; }
+		string formattedValue { get; }
+		string userID { get; }
+		int rank { get; }
+	}
+}
+
+namespace UnityEngine
+{
+	public static class Social
+	{
+		class LocalUser : ILocalUser
+		{
+			public bool authenticated { get; set; }
+			public string userName => authenticated ? "Player" : "";
+			public string id => authenticated ? "local-player" : "0";
+			public bool isFriend => false;
+			public UserState state => UserState.Online;
+			public Texture2D image => null;
+			public bool underage => false;
+			public IUserProfile[] friends => new IUserProfile[0];
+			public void Authenticate(Action<bool> callback) { authenticated = true; Debug.Log("Social: local user authenticated"); callback?.Invoke(true); }
+			public void Authenticate(Action<bool, string> callback) => Authenticate(ok => callback?.Invoke(ok, null));
+			public void LoadFriends(Action<bool> callback) => callback?.Invoke(true);
+		}
+		class Achievement : IAchievement
+		{
+			public string id { get; set; }
+			public double percentCompleted { get; set; }
+			public bool completed => percentCompleted >= 100;
+			public bool hidden => false;
+			public DateTime lastReportedDate { get; set; }
+			public void ReportProgress(Action<bool> callback) => Social.ReportProgress(id, percentCompleted, callback);
+		}
+		class Score : IScore
+		{
+			public string leaderboardID { get; set; }
+			public long value { get; set; }
+			public DateTime date { get; set; }
+			public string formattedValue => value.ToString();
+			public string userID => localUser.id;
+			public int rank => 1;
+			public void ReportScore(Action<bool> callback) => Social.ReportScore(value, leaderboardID, callback);
+		}
+		static readonly LocalUser user = new LocalUser();
+		static readonly Dictionary<string, Achievement> achievements = new Dictionary<string, Achievement>();
+		static readonly Dictionary<string, Score> scores = new Dictionary<string, Score>();
+
+		public static ILocalUser localUser => user;
+		public static void LoadAchievements(Action<IAchievement[]> callback) => callback?.Invoke(achievements.Values.Cast<IAchievement>().ToArray());
+		public static IAchievement CreateAchievement() => new Achievement();
+		public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
+		{
+			if (!user.authenticated) { callback?.Invoke(false); return; }
+			if (!achievements.TryGetValue(achievementID, out var a)) achievements[achievementID] = a = new Achievement { id = achievementID };
+			a.percentCompleted = Math.Max(a.percentCompleted, progress); a.lastReportedDate = DateTime.Now;
+			Debug.Log("Social.ReportProgress " + achievementID + " " + progress);
+			callback?.Invoke(true);
+		}
+		/// <summary>Keeps the best score per board.</summary>
+		public static void ReportScore(long score, string board, Action<bool> callback)
+		{
+			if (!user.authenticated) { callback?.Invoke(false); return; }
+			if (!scores.TryGetValue(board, out var s) || s.value < score) scores[board] = new Score { leaderboardID = board, value = score, date = DateTime.Now };
+			Debug.Log("Social.ReportScore " + board + " " + score);
+			callback?.Invoke(true);
+		}
+		public static void LoadScores(string board, Action<IScore[]> callback) => callback?.Invoke(scores.TryGetValue(board, out var s) ? new IScore[] { s } : new IScore[0]);
+		public static void ShowLeaderboardUI() => Debug.Log("Social.ShowLeaderboardUI");
+		public static void ShowAchievementsUI() => Debug.Log("Social.ShowAchievementsUI");
+		internal static void Reset() { user.authenticated = false; achievements.Clear(); scores.Clear(); }
+	}
+
+	/// <summary>Does the real HTTP request in the background and logs it.</summary>
+	public class WWW : CustomYieldInstruction, IDisposable
+	{
+		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+		volatile bool done;
+		byte[] data = new byte[0];
+		public string url { get; }
+		public string error { get; private set; }
+		public Dictionary<string, string> responseHeaders { get; } = new Dictionary<string, string>();
+		public bool isDone => done;
+		public float progress => done ? 1 : 0;
+		public byte[] bytes => data;
+		public string text => System.Text.Encoding.UTF8.GetString(data);
+		public override bool keepWaiting => !done;
+
+		public WWW(string url) : this(url, null, null) { }
+		public WWW(string url, byte[] postData) : this(url, postData, null) { }
+		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
+		{
+			this.url = url;
+			Debug.Log("WWW " + (postData == null ? "GET " : "POST ") + url);
+			Task.Run(async () =>
+			{
+				try
+				{
+					var req = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
+					if (postData != null) req.Content = new ByteArrayContent(postData);
+					if (headers != null)
+						foreach (var h in headers)
+							if (!req.Headers.TryAddWithoutValidation(h.Key, h.Value)) req.Content?.Headers.TryAddWithoutValidation(h.Key, h.Value);
+					using (var resp = await client.SendAsync(req))
+					{
+						data = await resp.Content.ReadAsByteArrayAsync();
+						foreach (var h in resp.Headers.Concat(resp.Content.Headers)) responseHeaders[h.Key.ToUpperInvariant()] = string.Join(",", h.Value);
+						if (!resp.IsSuccessStatusCode) error = (int)resp.StatusCode + " " + resp.ReasonPhrase;
+					}
+				}
+				catch (Exception e) { error = e.Message; }
+				done = true;
+			});
+		}
+		public void Dispose() { }
+		public static string EscapeURL(string s) => WebUtility.UrlEncode(s);
+		public static string UnEscapeURL(string s) => WebUtility.UrlDecode(s);
+	}
+
+	public struct NetworkPlayer
+	{
+		public string ipAddress
+		{
+			get
+			{
+				try
+				{
+					foreach (var ni in System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces())
+						foreach (var a in ni.GetIPProperties().UnicastAddresses)
+							if (a.Address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork && !IPAddress.IsLoopback(a.Address)) return a.Address.ToString();
+				}
+				catch (Exception) { }
+				return "127.0.0.1";
+			}
+		}
+	}
+	public static class Network { public static NetworkPlayer player => new NetworkPlayer(); }
+
+	/// <summary>Java is only reached on Android; calls answer defaults.</summary>
+	public class AndroidJavaObject : IDisposable
+	{
+		public AndroidJavaObject(string className, params object[] args) { }
+		public T Call<T>(string methodName, params object[] args) => default;
+		public void Call(string methodName, params object[] args) { }
+		public T CallStatic<T>(string methodName, params object[] args) => default;
+		public void CallStatic(string methodName, params object[] args) { }
+		public T Get<T>(string fieldName) => default;
+		public T GetStatic<T>(string fieldName) => default;
+		public void Dispose() { }
+	}
+	public class AndroidJavaClass : AndroidJavaObject { public AndroidJavaClass(string className) : base(className) { } }
+}
