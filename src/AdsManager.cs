@@ -178,7 +178,7 @@ public class AdsManager : SingletonBehaviour<AdsManager>
 			
 			Debug.LogWarning("Video Not Available (supersonic). ScreenLocation: " + screenLocation);
 						
-			string reason = Translator.Instance.Translate( SingletonBehaviour<InternetConnectionMonitor>.Instance.IsConnected ? Translator.TranslatorKeys.Ads_not_available : Translator.TranslatorKeys.NoInternetConnection);
+			string reason = Translator.Instance.Translate( SingletonBehaviour<InternetConnectionMonitor>.Instance.IsConnected ? Translator.TranslatorKeys.NoAdsAvailable : Translator.TranslatorKeys.NoInternetConnection);
 			
 			SingletonBehaviour<UIManager>.Instance.InstantiateDefaultPopup(reason, Translator.Instance.Translate(Translator.TranslatorKeys.OK), null);
 			
@@ -186,7 +186,7 @@ public class AdsManager : SingletonBehaviour<AdsManager>
 		}
 		
 		// Unknown means no state is saved for this ad.
-		if (keepStateType != KeepStateTypes.Unknown)
+		if (keepStateType != KeepStateTypes.none)
 		{
 			KeepStateBase keepState = KeepState.Create(keepStateType);
 			

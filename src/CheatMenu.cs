@@ -120,8 +120,10 @@ public partial class CheatMenu : MonoBehaviour
 				{
 					foreach (var character in ConfigData.Instance.data.characters)
 					{
-						foreach(string skillKey in SkillTypes)
+						var skills = SkillTypes.GetEnumerator();
+						while(skills.MoveNext())
 						{
+							string skillKey = (string)skills.Current;
 							int upgradeLevel = MetaGame.Instance.GetCharacterSkill(character.Key, skillKey);
 							MetaGame.Instance.SetCharacterSkill(character.Key, skillKey, upgradeLevel + 1);
 						}

@@ -40,7 +40,7 @@ internal class EncryptionService
     {
         string baseKey = this.GetBaseKey(optionalDefaultBaseKey);
 
-        HMACMD5 hmac = new HMACMD5(salt);
+        xBrainLab.Security.Cryptography.HMACMD5 hmac = new xBrainLab.Security.Cryptography.HMACMD5(salt);
         byte[] hash = hmac.ComputeHash(baseKey);
 
         // HMAC-MD5 output is 16 bytes, so the whole hash becomes an AES-128 key.

@@ -48,7 +48,7 @@ public class GameContinueUI : SingletonBehaviour<GameContinueUI>
         base.Awake();
 
         continueButton.onClick.AddListener(ContinueButtonClicked);
-        continueButtonText.text = Translator.Instance.Translate(IsAdContinue() ? Translator.TranslatorKeys.GameContinueWatchAd : Translator.TranslatorKeys.GameContinue,
+        continueButtonText.text = Translator.Instance.Translate(IsAdContinue() ? Translator.TranslatorKeys.AdContinueButtonText : Translator.TranslatorKeys.GameContinueButtonText,
             MetaGame.Instance.currentCharacterData.name);
 
         this.gameEndButton.onClick.AddListener(GameEndButtonClicked);

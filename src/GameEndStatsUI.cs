@@ -104,7 +104,7 @@ public class GameEndStatsUI : SingletonBehaviour<GameEndStatsUI> {
 		coinScoreText.text = "0";
 		StartCoroutine(CoinsConversionCoroutine());
 
-		bestComboText.text = Translator.Instance.Translate(Translator.TranslatorKeys.GameEndBestCombo, matchStats.longestCombo.ToString("n0"));
+		bestComboText.text = Translator.Instance.Translate(Translator.TranslatorKeys.GameEndStatsLongestCombo, matchStats.longestCombo.ToString("n0"));
 
 		watchAdButton.onClick.AddListener(WatchAdButtonClicked);
 		watchAdButtonOverlay.onClick.AddListener(WatchAdButtonClicked);

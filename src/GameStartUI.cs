@@ -98,7 +98,7 @@ public class GameStartUI : SingletonBehaviour<GameStartUI> {
 	}
 
 	private void UpdateRecordButtonAppearance(bool isOn) {
-		Translator.TranslatorKeys key = isOn ? Translator.TranslatorKeys.DontRecordVideo : Translator.TranslatorKeys.RecordVideo;
+		Translator.TranslatorKeys key = isOn ? Translator.TranslatorKeys.RecordOn : Translator.TranslatorKeys.RecordOff;
 		replayKitText.text = Translator.Instance.Translate(key);
 	}
 	

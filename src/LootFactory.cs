@@ -44,7 +44,7 @@ public class LootFactory {
             l.currentMovement = go.AddComponent<Movement>();
             l.currentMovement.player = Match.Instance.player;
 			// Movement starts with the first entry and gets the player reference it may follow.
-			l.currentMovement.Move(lootData.movements, 0, true);
+			l.currentMovement.Move(lootData.movements, 0, true, null);
         }
         return l;
     }

@@ -1,12 +1,8 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
 
-using Holoville.HOTween;
-using HOTween = Holoville.HOTween.HOTween;
-using Holoville.HOTween.Core;
 
 using Soomla.Store;
 
@@ -232,7 +228,7 @@ public class MainMenuUI : SingletonBehaviour<MainMenuUI>
         {
             UIManager.Instance.InstantiateQuestionPopup(Translator.TranslatorKeys.QuitConfirm, delegate(ConfirmationPopup.Choice choice)
                                                        {
-                if (choice == ConfirmationPopup.Choice.LEFT)
+                if (choice == ConfirmationPopup.Choice.Yes)
                 {
                     Application.Quit();
                 }

@@ -113,7 +113,7 @@ public class OptionsUI : SingletonBehaviour<OptionsUI>
 	{
 		// Only an exact volume of 1 reads as on; any other value, including partial volumes, shows
 		// as off.
-		soundButtonText.text = Translator.Instance.Translate(AudioManager.Instance.SfxVolume == 1 ? Translator.TranslatorKeys.SoundIsOn : Translator.TranslatorKeys.SoundIsOff);
+		soundButtonText.text = Translator.Instance.Translate(AudioManager.Instance.SfxVolume == 1 ? Translator.TranslatorKeys.SoundOn : Translator.TranslatorKeys.SoundOff);
 	}
 
 
@@ -127,7 +127,7 @@ public class OptionsUI : SingletonBehaviour<OptionsUI>
 
 	private void UpdateMusicButton ()
 	{
-		musicButtonText.text = Translator.Instance.Translate(AudioManager.Instance.MusicVolume == 1 ? Translator.TranslatorKeys.MusicIsOn : Translator.TranslatorKeys.MusicIsOff);
+		musicButtonText.text = Translator.Instance.Translate(AudioManager.Instance.MusicVolume == 1 ? Translator.TranslatorKeys.MusicOn : Translator.TranslatorKeys.MusicOff);
 	}
 
 
@@ -141,7 +141,7 @@ public class OptionsUI : SingletonBehaviour<OptionsUI>
 	private void UpdateNotificationsButton ()
 	{
 		var enabled = GameManager.Instance.notifications.notificationSender.NotificationsEnabled();
-		notificationsButtonText.text = Translator.Instance.Translate(enabled ? Translator.TranslatorKeys.NotificationsEnabled : Translator.TranslatorKeys.NotificationsDisabled);
+		notificationsButtonText.text = Translator.Instance.Translate(enabled ? Translator.TranslatorKeys.NotificationsOn : Translator.TranslatorKeys.NotificationsOff);
 	}
 
 
@@ -165,7 +165,7 @@ public class OptionsUI : SingletonBehaviour<OptionsUI>
 		}
 
 		var authenticated = Social.localUser.authenticated;
-		var key = authenticated ? Translator.TranslatorKeys.SignOut : Translator.TranslatorKeys.SignIn;
+		var key = authenticated ? Translator.TranslatorKeys.SignedIn : Translator.TranslatorKeys.SignedOut;
 		gpgsButtonText.text = Translator.Instance.Translate(key);
 		gamecenterButtonText.text = Translator.Instance.Translate(key);
 

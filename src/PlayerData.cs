@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using MiniJSON;
 
 /// <summary>
 /// Stats, attack tuning, animations and shop items for one playable character.

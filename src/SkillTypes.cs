@@ -15,7 +15,7 @@ public class SkillTypes {
 
 	// Skills Data
 
-	private static Dictionary<string, int> skillTypePrices = new Dictionary<string, int>()  { { SkillTypes.moveSpeed, 8000 },
+	internal static Dictionary<string, int> skillTypePrices = new Dictionary<string, int>()  { { SkillTypes.moveSpeed, 8000 },
 																							  { SkillTypes.attackSpeed, 10000 },
 																							  { SkillTypes.swordSize, 12000 },
 																							  { SkillTypes.initialHealth, 30000 },
@@ -42,7 +42,7 @@ public class SkillTypes {
 	/// Each skill here also needs an entry in skillTypePrices; finalSwordSize has one level at
 	/// price zero.
 	/// </summary>
-	private static Dictionary<string, int> skillTypeMaxLevel = new Dictionary<string, int>()  { { SkillTypes.moveSpeed, 6 },
+	internal static Dictionary<string, int> skillTypeMaxLevel = new Dictionary<string, int>()  { { SkillTypes.moveSpeed, 6 },
 																								{ SkillTypes.attackSpeed, 4 },
 																						  		{ SkillTypes.swordSize, 5 },
 																						  		{ SkillTypes.initialHealth, 4 },
