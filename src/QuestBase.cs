@@ -17,16 +17,15 @@ public abstract class QuestBase {
 	/// <summary>%1% of the description (a target's name), or null.</summary>
 	protected virtual string TargetName() { return null; }
 
-	protected virtual string IconName() { return "questIcon" + data.config.questType; }
+	/// <summary>A GameResources name (questIcons) or Resources path.</summary>
+	protected abstract string IconName();
 
 	public void Init() {
-		Match.OnMatchStart += OnMatchStart;
 		Subscribe(true);
 	}
 
 	/// <summary>Safe to call twice: removing an absent handler does nothing.</summary>
 	public void Deinit() {
-		Match.OnMatchStart -= OnMatchStart;
 		Subscribe(false);
 	}
 
@@ -135,13 +134,6 @@ public abstract class QuestBase {
 		data.currentAmount = Mathf.Min(value, target);
 		if(data.currentAmount >= target) {
 			Quests.Instance.QuestCompleted(this);
-		}
-	}
-
-	/// <summary>A single-game quest starts again from 0 in each match.</summary>
-	void OnMatchStart() {
-		if(data.config.mustCompleteOnSingleGame && !data.completed) {
-			data.currentAmount = 0;
 		}
 	}
 }

@@ -21,9 +21,12 @@ using System.Collections;
 //   EarnPoints                   amount (points, summed over games)
 //   ReachWave                    amount (wave number)
 // Texts: key Quest<Kind>, %0% = amount, %1% = enemy / power-up / loot name, skill title or combo
-// size. Match kinds count only on mustCompleteOnStage's stage when it is set.
+// size. Match kinds count only on mustCompleteOnStage's stage when it is set. Icons: questIconEnemy,
+// questIconGames, questIconScore, questIconLoot, questIconCombo, questIconShrine, questIconWave,
+// questIconUpgrade; the OfType kinds use the enemy's or loot's questIconPrefab when set.
 
 public abstract class QuestKillBase : QuestBase {
+	protected override string IconName() { return "questIconEnemy"; }
 	protected override void Subscribe(bool on) { if(on) Enemy.OnEnemyKilled += OnEnemyKilled; else Enemy.OnEnemyKilled -= OnEnemyKilled; }
 	protected virtual bool Counts(Enemy enemy, bool byFinalAttack) { return true; }
 	void OnEnemyKilled(Enemy enemy, bool byFinalAttack) {
@@ -69,6 +72,7 @@ public class QuestKillEnemiesUsingFinalAttack : QuestKillBase {
 }
 
 public class QuestCompleteGames : QuestBase {
+	protected override string IconName() { return "questIconGames"; }
 	protected override void Subscribe(bool on) { if(on) Match.OnGameOver += OnGameOver; else Match.OnGameOver -= OnGameOver; }
 	void OnGameOver(string reason) {
 		if(CountsInThisMatch()) Add(1);
@@ -76,6 +80,7 @@ public class QuestCompleteGames : QuestBase {
 }
 
 public abstract class QuestScoreBase : QuestBase {
+	protected override string IconName() { return "questIconScore"; }
 	protected override void Subscribe(bool on) { if(on) MatchStats.OnChangeScore += OnChangeScore; else MatchStats.OnChangeScore -= OnChangeScore; }
 	protected abstract void Count(int score, int points);
 	void OnChangeScore(int score, int points) {
@@ -92,6 +97,7 @@ public class QuestEarnPoints : QuestScoreBase {
 }
 
 public abstract class QuestLootBase : QuestBase {
+	protected override string IconName() { return "questIconLoot"; }
 	protected override void Subscribe(bool on) { if(on) Loot.OnLootCollected += OnLootCollected; else Loot.OnLootCollected -= OnLootCollected; }
 	protected virtual bool Counts(LootData loot) { return true; }
 	void OnLootCollected(LootData loot) {
@@ -118,6 +124,7 @@ public class QuestCollectLootOfType : QuestLootBase {
 }
 
 public abstract class QuestComboBase : QuestBase {
+	protected override string IconName() { return "questIconCombo"; }
 	protected override void Subscribe(bool on) { if(on) MatchStats.OnComboIncrease += OnComboIncrease; else MatchStats.OnComboIncrease -= OnComboIncrease; }
 	protected abstract void Count(int length);
 	void OnComboIncrease(int length) {
@@ -142,11 +149,13 @@ public class QuestGetCombosOfSize : QuestComboBase {
 }
 
 public class QuestUsePaidShrine : QuestBase {
+	protected override string IconName() { return "questIconShrine"; }
 	protected override void Subscribe(bool on) { if(on) ShrineUI.OnShrinePay += OnShrinePay; else ShrineUI.OnShrinePay -= OnShrinePay; }
 	void OnShrinePay(int cost) { Add(1); }
 }
 
 public class QuestReachWave : QuestBase {
+	protected override string IconName() { return "questIconWave"; }
 	protected override void Subscribe(bool on) { if(on) MatchStats.OnNumWaveIncrease += OnNumWaveIncrease; else MatchStats.OnNumWaveIncrease -= OnNumWaveIncrease; }
 	void OnNumWaveIncrease(int wave) {
 		if(CountsInThisMatch()) Reach(wave);
@@ -158,6 +167,7 @@ public class QuestReachWave : QuestBase {
 /// of any skill or of the "skill" parameter (OfType).
 /// </summary>
 public abstract class QuestUpgradeBase : QuestBase {
+	protected override string IconName() { return "questIconUpgrade"; }
 	protected virtual bool byLevel { get { return false; } }
 	protected virtual bool ofType { get { return false; } }
 	string skill { get { return GetParameter("skill"); } }

@@ -25,6 +25,7 @@ public class Quests : SingletonBehaviour<Quests> {
 	public string locationFromWhereWeAreTryingToReplaceQuest = null;
 
     void Start() {
+        ValidateConfigData();
         metagameData = MetaGame.Instance.GetQuestsMetagameData();
         if (metagameData == null) {
             metagameData = new QuestsMetagameData();

@@ -58,6 +58,7 @@ public class SocialController : MonoBehaviour
 	{
 		PlayerPrefs.SetInt(autoSignInKey, 0);
 		IsAutoSignedIn = false;
+		Social.SignOut();
 		if (AuthenticationChanged != null)
 		{
 			AuthenticationChanged(false);

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The stage of a match and its hordes; statics answer which stages can be played. A stage key
-/// names its hordes (config hordes) and its arena (see GetArenaData).
+/// The stage of a match and its hordes; statics answer which stages can be played. A stage's
+/// hordes are the config hordes named by StageData.hordes, else by the stage key.
 /// </summary>
 public class StageManager
 {
@@ -34,7 +34,17 @@ public class StageManager
 
 	public StageManager(string stage, bool endlessHordes, HordePersistenceData hordePersistenceData) {
 		this.stage = stage;
-		hordeManager = new HordeManager(ConfigData.Instance.GetHordeData(stage), endlessHordes, hordePersistenceData);
+		StageData data = FindStageData(stage);
+		string hordes = data != null && !string.IsNullOrEmpty(data.hordes) ? data.hordes : stage;
+		hordeManager = new HordeManager(ConfigData.Instance.GetHordeData(hordes), endlessHordes, hordePersistenceData);
+	}
+
+	/// <summary>
+	/// Null for a stage not in config stages, such as the tutorial may be.
+	/// </summary>
+	static StageData FindStageData(string stage) {
+		StageData data;
+		return stage != null && ConfigData.Instance.data.stages.TryGetValue(stage, out data) ? data : null;
 	}
 
 	public static StageGroup GetStageGroupByName(string stage) {
@@ -72,10 +82,12 @@ public class StageManager
 	}
 
 	/// <summary>
-	/// The arena whose forceSpecialStageName is the stage, else the arena named as the stage, else
-	/// a random arena not reserved for a special stage.
+	/// StageData.arena when set, else the arena whose forceSpecialStageName is the stage, else the
+	/// arena named as the stage, else a random arena not reserved for a special stage.
 	/// </summary>
 	public static ArenaData GetArenaData(string stage) {
+		StageData data = FindStageData(stage);
+		if(data != null && !string.IsNullOrEmpty(data.arena)) return ConfigData.Instance.GetArenaData(data.arena);
 		var arenas = ConfigData.Instance.data.arenas;
 		var free = new List<ArenaData>();
 		foreach(var arena in arenas.Values) {

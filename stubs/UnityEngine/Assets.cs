@@ -27,9 +27,6 @@ namespace UnityEngine
 			if (r != null) Engine.loaded[key] = r;
 			return r;
 		}
-		public static T[] LoadAll<T>(string path) where T : Object { var r = Load<T>(path); return r == null ? new T[0] : new[] { r }; }
-		public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
-		public static void UnloadAsset(Object asset) { }
 
 		/// <summary>A file named path (with or without its own extension) under the root.</summary>
 		static string FindFile(string path)
@@ -46,7 +43,6 @@ namespace UnityEngine
 	public class TextAsset : Object
 	{
 		readonly byte[] data;
-		public TextAsset() : this("") { }
 		public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text); }
 		internal TextAsset(byte[] bytes) { data = bytes; }
 		public byte[] bytes => data;
@@ -58,62 +54,21 @@ namespace UnityEngine
 				return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
 			}
 		}
-		public override string ToString() => text;
 	}
 
-	public class Texture : Object
-	{
-		public int width, height;
-		public FilterMode filterMode;
-		public TextureWrapMode wrapMode;
-	}
-	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureWrapMode { Repeat, Clamp }
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-	public class Texture2D : Texture
-	{
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
-		public void SetPixel(int x, int y, Color c) { }
-		public Color GetPixel(int x, int y) => Color.white;
-		public void Apply() { }
-		public bool LoadImage(byte[] data) => true;
-	}
-	public class Sprite : Object
-	{
-		public Texture2D texture;
-		public Rect rect = new Rect(0, 0, 100, 100);
-		public Vector2 pivot = new Vector2(0.5f, 0.5f);
-		public float pixelsPerUnit = 100;
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100) => new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture?.name };
-	}
-	public class Shader : Object
-	{
-		public static Shader Find(string name) => new Shader { name = name };
-		public static int PropertyToID(string name) => name.GetHashCode();
-	}
+	public class Texture : Object { public int width, height; }
+	public class Texture2D : Texture { public Texture2D(int width, int height) { this.width = width; this.height = height; } }
+	public class Sprite : Object { }
+	public class Shader : Object { public static Shader Find(string name) => new Shader { name = name }; }
+	/// <summary>Keeps its float properties and colour.</summary>
 	public class Material : Object
 	{
-		readonly System.Collections.Generic.Dictionary<string, object> props = new System.Collections.Generic.Dictionary<string, object>();
+		readonly System.Collections.Generic.Dictionary<string, float> floats = new System.Collections.Generic.Dictionary<string, float>();
 		public Shader shader;
-		public Texture mainTexture;
-		public int renderQueue;
+		public Color color = Color.white;
 		public Material(Shader shader) { this.shader = shader; name = shader?.name ?? "Material"; }
-		public Material(Material source) { shader = source.shader; mainTexture = source.mainTexture; name = source.name; foreach (var kv in source.props) props[kv.Key] = kv.Value; }
-		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-		public void SetFloat(string name, float value) => props[name] = value;
-		public float GetFloat(string name) => props.TryGetValue(name, out var v) && v is float f ? f : 0;
-		public void SetColor(string name, Color value) => props[name] = value;
-		public Color GetColor(string name) => props.TryGetValue(name, out var v) && v is Color c ? c : Color.white;
-		public void SetTexture(string name, Texture value) => props[name] = value;
-		public Texture GetTexture(string name) => props.TryGetValue(name, out var v) ? v as Texture : null;
-		public void SetInt(string name, int value) => props[name] = (float)value;
-		public int GetInt(string name) => (int)GetFloat(name);
-		public bool HasProperty(string name) => true;
+		public void SetFloat(string name, float value) => floats[name] = value;
+		public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0;
 	}
-	public class AudioClip : Object
-	{
-		public float length = 1f;
-		public int samples = 44100, channels = 1, frequency = 44100;
-	}
+	public class AudioClip : Object { public float length = 1f; }
 }

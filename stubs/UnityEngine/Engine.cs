@@ -464,7 +464,7 @@ namespace UnityEngine
 				else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(t));
 				else if (t == typeof(string)) f.SetValue(c, "");
 				else if (t == typeof(Material)) f.SetValue(c, new Material((Shader)null) { name = f.Name });
-				else if (t == typeof(Gradient) || t == typeof(AnimationCurve)) f.SetValue(c, Activator.CreateInstance(t));
+				else if (t == typeof(Gradient)) f.SetValue(c, new Gradient());
 			}
 			if (added) chain.Remove(c.GetType());
 		}

@@ -6,7 +6,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None = 0, HideAndDontSave = 61, DontSave = 52 }
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 	public enum Space { World, Self }
 
@@ -16,7 +15,6 @@ namespace UnityEngine
 		internal bool destroyed, keepOnLoad;
 		readonly int id = ++nextId;
 		string _name;
-		public HideFlags hideFlags;
 		public string name
 		{
 			get => this is Component c ? c.go?._name : _name;
@@ -33,8 +31,6 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj) => Engine.ScheduleDestroy(obj, 0);
 		public static void Destroy(Object obj, float t) => Engine.ScheduleDestroy(obj, t);
-		public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Engine.DestroyNow(obj);
 		public static void DontDestroyOnLoad(Object obj) { if (obj is Component c) obj = c.go; if (obj != null) obj.keepOnLoad = true; }
 
 		public static Object Instantiate(Object original) => Engine.Instantiate(original, null, false, null);
@@ -71,7 +67,6 @@ namespace UnityEngine
 		internal bool asset, self = true;
 		string _tag = "Untagged";
 		public int layer;
-		public bool isStatic;
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name, params Type[] components)
@@ -91,7 +86,6 @@ namespace UnityEngine
 		public bool CompareTag(string t) => _tag == t;
 		public bool activeSelf => self;
 		public bool activeInHierarchy => self && (tr.parent == null || tr.parent.go.activeInHierarchy);
-		[Obsolete] public bool active { get => activeInHierarchy; set => SetActive(value); }
 		internal bool IsAsset { get { for (var t = tr; t != null; t = t.parent) if (t.go.asset) return true; return false; } }
 		internal bool Live => !destroyed && !IsAsset && activeInHierarchy;
 
@@ -110,7 +104,6 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { foreach (var c in comps) if (c is T t && !c.destroyed) return t; return default; }
 		public Component GetComponent(Type type) { foreach (var c in comps) if (type.IsInstanceOfType(c) && !c.destroyed) return c; return null; }
-		public Component GetComponent(string type) { foreach (var c in comps) if (c.GetType().Name == type && !c.destroyed) return c; return null; }
 		public T[] GetComponents<T>() => comps.Where(c => !c.destroyed).OfType<T>().ToArray();
 		public void GetComponents<T>(List<T> result) { result.Clear(); result.AddRange(GetComponents<T>()); }
 		public Component[] GetComponents(Type type) => comps.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
@@ -130,29 +123,12 @@ namespace UnityEngine
 		}
 		public T GetComponentInParent<T>() { for (var t = tr; t != null; t = t.parent) { var c = t.go.GetComponent<T>(); if (c != null) return c; } return default; }
 		public Component GetComponentInParent(Type type) { for (var t = tr; t != null; t = t.parent) { var c = t.go.GetComponent(type); if (c != null) return c; } return null; }
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) { var r = new List<T>(); for (var t = tr; t != null; t = t.parent) r.AddRange(t.go.GetComponents<T>()); return r.ToArray(); }
 
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
 			if (!Engine.SendToObject(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.DontRequireReceiver)
-		{
-			if (!self) return;
-			Engine.SendToObject(this, methodName, value);
-			foreach (var ch in tr.children.ToArray()) ch.go.BroadcastMessage(methodName, value, options);
-		}
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.DontRequireReceiver)
-		{
-			for (var t = tr; t != null; t = t.parent) Engine.SendToObject(t.go, methodName, value);
-		}
-
-		public static GameObject Find(string name) => Engine.objects.FirstOrDefault(g => g.Live && g.name == name);
-		public static GameObject FindWithTag(string tag) => Engine.objects.FirstOrDefault(g => g.Live && g.tag == tag);
-		public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-		public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.objects.Where(g => g.Live && g.tag == tag).ToArray();
 	}
 
 	public class Component : Object
@@ -165,7 +141,6 @@ namespace UnityEngine
 		public bool CompareTag(string t) => go.CompareTag(t);
 		public T GetComponent<T>() => go.GetComponent<T>();
 		public Component GetComponent(Type type) => go.GetComponent(type);
-		public Component GetComponent(string type) => go.GetComponent(type);
 		public T[] GetComponents<T>() => go.GetComponents<T>();
 		public void GetComponents<T>(List<T> result) => go.GetComponents(result);
 		public Component[] GetComponents(Type type) => go.GetComponents(type);
@@ -179,11 +154,8 @@ namespace UnityEngine
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => go.GetComponentsInChildren(type, includeInactive);
 		public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
 		public Component GetComponentInParent(Type type) => go.GetComponentInParent(type);
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) => go.GetComponentsInParent<T>(includeInactive);
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.SendMessage(methodName, value, options);
 		public void SendMessage(string methodName, SendMessageOptions options) => go.SendMessage(methodName, null, options);
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.DontRequireReceiver) => go.BroadcastMessage(methodName, value, options);
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.DontRequireReceiver) => go.SendMessageUpwards(methodName, value, options);
 	}
 
 	public class Behaviour : Component
@@ -207,18 +179,10 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		public bool useGUILayout = true;
-		public static void print(object message) => Debug.Log(message);
 
 		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-		public Coroutine StartCoroutine(string methodName, object value = null)
-		{
-			var m = Engine.FindMethod(GetType(), methodName);
-			var r = m?.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null) as IEnumerator;
-			return r == null ? null : StartCoroutine(r);
-		}
 		public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(this, c => c.Root == routine);
 		public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(this, c => c == routine);
-		public void StopCoroutine(string methodName) => Engine.StopCoroutines(this, c => c.Method == methodName);
 		public void StopAllCoroutines() => Engine.StopCoroutines(this, c => true);
 
 		public void Invoke(string methodName, float time) => Engine.invokes.Add(new Engine.Invocation { mb = this, method = methodName, at = Time.time + time, repeat = -1 });

@@ -12,7 +12,6 @@ namespace UnityEngine
 	{
 		internal MonoBehaviour owner;
 		internal IEnumerator Root;
-		internal string Method;
 		internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal bool done;
 		internal int started;
@@ -22,7 +21,6 @@ namespace UnityEngine
 	}
 	public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
 		public abstract bool keepWaiting { get; }
@@ -30,21 +28,10 @@ namespace UnityEngine
 		public bool MoveNext() => keepWaiting;
 		public void Reset() { }
 	}
-	public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		readonly float end;
-		public WaitForSecondsRealtime(float time) { end = Time.unscaledTime + time; }
-		public override bool keepWaiting => Time.unscaledTime < end;
-	}
-	public sealed class WaitUntil : CustomYieldInstruction { readonly Func<bool> f; public WaitUntil(Func<bool> f) { this.f = f; } public override bool keepWaiting => !f(); }
-	public sealed class WaitWhile : CustomYieldInstruction { readonly Func<bool> f; public WaitWhile(Func<bool> f) { this.f = f; } public override bool keepWaiting => f(); }
 	/// <summary>Loads are done at once.</summary>
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone => true;
-		public float progress => 1f;
-		public int priority;
-		public bool allowSceneActivation = true;
 	}
 
 	public static class Time
@@ -54,11 +41,6 @@ namespace UnityEngine
 		public static float unscaledTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float realtimeSinceStartup => unscaledTime;
-		public static float timeSinceLevelLoad => time;
-		public static float smoothDeltaTime => deltaTime;
-		public static float fixedTime => time;
-		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float maximumDeltaTime { get; set; } = 1f / 3f;
 		public static int frameCount { get; private set; }
 		public static float timeScale { get; set; } = 1f;
 		internal static void Advance(float dt)
@@ -84,16 +66,10 @@ namespace UnityEngine
 		static bool pressed, down, up, nextPressed, nextDown, nextUp;
 		static HashSet<KeyCode> keys = new HashSet<KeyCode>(), nextKeys = new HashSet<KeyCode>();
 		public static Vector3 mousePosition { get; private set; }
-		public static bool multiTouchEnabled { get; set; }
-		public static bool mousePresent => true;
-		public static bool anyKeyDown => down || keys.Count > 0;
 		public static bool GetMouseButtonDown(int button) => button == 0 && down;
 		public static bool GetMouseButton(int button) => button == 0 && pressed;
 		public static bool GetMouseButtonUp(int button) => button == 0 && up;
 		public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
-		public static bool GetKeyUp(KeyCode key) => keys.Contains(key);
-		public static bool GetKey(KeyCode key) => keys.Contains(key);
-		public static int touchCount => 0;
 
 		/// <summary>Moves the mouse; a change of pressed gives GetMouseButtonDown/Up on the next frame.</summary>
 		public static void SetMouse(Vector3 screenPos, bool pressed)
@@ -118,8 +94,6 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static bool isDebugBuild => true;
-		public static bool developerConsoleVisible { get; set; }
 		static readonly object gate = new object();
 		public static void Log(object message) => Write(LogType.Log, message);
 		public static void Log(object message, Object context) => Write(LogType.Log, message);
@@ -128,15 +102,8 @@ namespace UnityEngine
 		public static void LogError(object message) => Write(LogType.Error, message);
 		public static void LogError(object message, Object context) => Write(LogType.Error, message);
 		public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
-		public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
-		public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
 		public static void LogException(Exception e) => Write(LogType.Exception, e.GetType().Name + ": " + e.Message, e.StackTrace ?? "");
 		public static void LogException(Exception e, Object context) => LogException(e);
-		public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
-		public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
-		public static void DrawLine(Vector3 a, Vector3 b) { }
-		public static void DrawLine(Vector3 a, Vector3 b, Color c, float d = 0) { }
-		public static void Break() { }
 
 		static void Write(LogType type, object message, string stack = null)
 		{
@@ -153,7 +120,6 @@ namespace UnityEngine
 	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
 	public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown, Hungarian = 18 }
 	public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
 	public static class Application
 	{
@@ -161,16 +127,12 @@ namespace UnityEngine
 		public static event LogCallback logMessageReceived;
 		public static bool isEditor => false;
 		public static bool isPlaying => true;
-		public static bool isMobilePlatform => platform == RuntimePlatform.IPhonePlayer || platform == RuntimePlatform.Android;
 		/// <summary>Settable for the host and tests; a desktop player by default.</summary>
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
 		public static SystemLanguage systemLanguage { get; set; } = FromCulture();
 		public static string version = "1.0", productName = "Game", companyName = "Studio", identifier = "com.studio.game", unityVersion = "5.6.0f3";
-		public static string bundleIdentifier => identifier;
 		public static int targetFrameRate = 30;
-		public static bool runInBackground;
 		public static ThreadPriority backgroundLoadingPriority = ThreadPriority.Normal;
-		public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
 		/// <summary>GAME_DATA_PATH overrides the folder.</summary>
 		public static string persistentDataPath
 		{
@@ -183,9 +145,6 @@ namespace UnityEngine
 			}
 		}
 		static string madePath;
-		public static string temporaryCachePath => Path.GetTempPath();
-		public static string dataPath => AppContext.BaseDirectory;
-		public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 		public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
 		public static void Quit() { Debug.Log("Application.Quit"); Engine.QuitRequested = true; }
 
@@ -195,9 +154,7 @@ namespace UnityEngine
 		public static void LoadLevel(string name) => LoadLevel(Math.Max(0, Array.IndexOf(Engine.SceneNames, name)));
 		public static void LoadLevel(int index) { Engine.DestroyScene(); loadedLevel = index; Engine.SceneBuilder?.Invoke(index); }
 		public static void LoadLevelAdditive(int index) => Engine.SceneBuilder?.Invoke(index);
-		public static AsyncOperation LoadLevelAsync(int index) { LoadLevel(index); return new AsyncOperation(); }
 		public static AsyncOperation LoadLevelAdditiveAsync(int index) { LoadLevelAdditive(index); return new AsyncOperation(); }
-		public static AsyncOperation LoadLevelAdditiveAsync(string name) => LoadLevelAdditiveAsync(Math.Max(0, Array.IndexOf(Engine.SceneNames, name)));
 
 		static bool raising;
 		internal static void Raise(string condition, string stack, LogType type)
@@ -282,14 +239,9 @@ namespace UnityEngine
 
 	public static class Screen
 	{
-		public static int width { get; private set; } = 1080;
-		public static int height { get; private set; } = 1920;
-		public static float dpi => 440;
-		public static bool fullScreen = true;
-		public static int sleepTimeout;
-		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+		public static int width => 1080;
+		public static int height => 1920;
 	}
-	public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
@@ -303,14 +255,4 @@ namespace UnityEngine
 	}
 	public class PropertyAttribute : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : PropertyAttribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class SpaceAttribute : PropertyAttribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class MultilineAttribute : PropertyAttribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : PropertyAttribute { public TextAreaAttribute() { } public TextAreaAttribute(int min, int max) { } }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
-	[AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
-	[AttributeUsage(AttributeTargets.Method)] public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute { }
 }

@@ -9,35 +9,17 @@ using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine.SocialPlatforms
 {
-	public enum UserState { Online, OnlineAndAway, OnlineAndBusy, Offline, Playing }
-	public interface IUserProfile { string userName { get; } string id { get; } bool isFriend { get; } UserState state { get; } Texture2D image { get; } }
+	public interface IUserProfile { string userName { get; } string id { get; } }
 	public interface ILocalUser : IUserProfile
 	{
 		void Authenticate(Action<bool> callback);
-		void Authenticate(Action<bool, string> callback);
-		void LoadFriends(Action<bool> callback);
-		IUserProfile[] friends { get; }
 		bool authenticated { get; }
-		bool underage { get; }
 	}
 	public interface IAchievement
 	{
-		void ReportProgress(Action<bool> callback);
 		string id { get; set; }
 		double percentCompleted { get; set; }
 		bool completed { get; }
-		bool hidden { get; }
-		DateTime lastReportedDate { get; }
-	}
-	public interface IScore
-	{
-		void ReportScore(Action<bool> callback);
-		string leaderboardID { get; set; }
-		long value { get; set; }
-		DateTime date { get; }
-		string formattedValue { get; }
-		string userID { get; }
-		int rank { get; }
 	}
 }
 
@@ -50,46 +32,27 @@ namespace UnityEngine
 			public bool authenticated { get; set; }
 			public string userName => authenticated ? "Player" : "";
 			public string id => authenticated ? "local-player" : "0";
-			public bool isFriend => false;
-			public UserState state => UserState.Online;
-			public Texture2D image => null;
-			public bool underage => false;
-			public IUserProfile[] friends => new IUserProfile[0];
 			public void Authenticate(Action<bool> callback) { authenticated = true; Debug.Log("Social: local user authenticated"); callback?.Invoke(true); }
-			public void Authenticate(Action<bool, string> callback) => Authenticate(ok => callback?.Invoke(ok, null));
-			public void LoadFriends(Action<bool> callback) => callback?.Invoke(true);
 		}
 		class Achievement : IAchievement
 		{
 			public string id { get; set; }
 			public double percentCompleted { get; set; }
 			public bool completed => percentCompleted >= 100;
-			public bool hidden => false;
-			public DateTime lastReportedDate { get; set; }
-			public void ReportProgress(Action<bool> callback) => Social.ReportProgress(id, percentCompleted, callback);
-		}
-		class Score : IScore
-		{
-			public string leaderboardID { get; set; }
-			public long value { get; set; }
-			public DateTime date { get; set; }
-			public string formattedValue => value.ToString();
-			public string userID => localUser.id;
-			public int rank => 1;
-			public void ReportScore(Action<bool> callback) => Social.ReportScore(value, leaderboardID, callback);
 		}
 		static readonly LocalUser user = new LocalUser();
 		static readonly Dictionary<string, Achievement> achievements = new Dictionary<string, Achievement>();
-		static readonly Dictionary<string, Score> scores = new Dictionary<string, Score>();
+		static readonly Dictionary<string, long> scores = new Dictionary<string, long>();
 
 		public static ILocalUser localUser => user;
+		/// <summary>The sign-in service's sign-out (the platform plug-in's, reached through Social here).</summary>
+		public static void SignOut() { user.authenticated = false; Debug.Log("Social: local user signed out"); }
 		public static void LoadAchievements(Action<IAchievement[]> callback) => callback?.Invoke(achievements.Values.Cast<IAchievement>().ToArray());
-		public static IAchievement CreateAchievement() => new Achievement();
 		public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
 		{
 			if (!user.authenticated) { callback?.Invoke(false); return; }
 			if (!achievements.TryGetValue(achievementID, out var a)) achievements[achievementID] = a = new Achievement { id = achievementID };
-			a.percentCompleted = Math.Max(a.percentCompleted, progress); a.lastReportedDate = DateTime.Now;
+			a.percentCompleted = Math.Max(a.percentCompleted, progress);
 			Debug.Log("Social.ReportProgress " + achievementID + " " + progress);
 			callback?.Invoke(true);
 		}
@@ -97,11 +60,10 @@ namespace UnityEngine
 		public static void ReportScore(long score, string board, Action<bool> callback)
 		{
 			if (!user.authenticated) { callback?.Invoke(false); return; }
-			if (!scores.TryGetValue(board, out var s) || s.value < score) scores[board] = new Score { leaderboardID = board, value = score, date = DateTime.Now };
+			if (!scores.TryGetValue(board, out var s) || s < score) scores[board] = score;
 			Debug.Log("Social.ReportScore " + board + " " + score);
 			callback?.Invoke(true);
 		}
-		public static void LoadScores(string board, Action<IScore[]> callback) => callback?.Invoke(scores.TryGetValue(board, out var s) ? new IScore[] { s } : new IScore[0]);
 		public static void ShowLeaderboardUI() => Debug.Log("Social.ShowLeaderboardUI");
 		public static void ShowAchievementsUI() => Debug.Log("Social.ShowAchievementsUI");
 		internal static void Reset() { user.authenticated = false; achievements.Clear(); scores.Clear(); }
@@ -115,9 +77,7 @@ namespace UnityEngine
 		byte[] data = new byte[0];
 		public string url { get; }
 		public string error { get; private set; }
-		public Dictionary<string, string> responseHeaders { get; } = new Dictionary<string, string>();
 		public bool isDone => done;
-		public float progress => done ? 1 : 0;
 		public byte[] bytes => data;
 		public string text => System.Text.Encoding.UTF8.GetString(data);
 		public override bool keepWaiting => !done;
@@ -140,7 +100,6 @@ namespace UnityEngine
 					using (var resp = await client.SendAsync(req))
 					{
 						data = await resp.Content.ReadAsByteArrayAsync();
-						foreach (var h in resp.Headers.Concat(resp.Content.Headers)) responseHeaders[h.Key.ToUpperInvariant()] = string.Join(",", h.Value);
 						if (!resp.IsSuccessStatusCode) error = (int)resp.StatusCode + " " + resp.ReasonPhrase;
 					}
 				}
@@ -150,7 +109,6 @@ namespace UnityEngine
 		}
 		public void Dispose() { }
 		public static string EscapeURL(string s) => WebUtility.UrlEncode(s);
-		public static string UnEscapeURL(string s) => WebUtility.UrlDecode(s);
 	}
 
 	public struct NetworkPlayer
@@ -177,10 +135,7 @@ namespace UnityEngine
 	{
 		public AndroidJavaObject(string className, params object[] args) { }
 		public T Call<T>(string methodName, params object[] args) => default;
-		public void Call(string methodName, params object[] args) { }
 		public T CallStatic<T>(string methodName, params object[] args) => default;
-		public void CallStatic(string methodName, params object[] args) { }
-		public T Get<T>(string fieldName) => default;
 		public T GetStatic<T>(string fieldName) => default;
 		public void Dispose() { }
 	}

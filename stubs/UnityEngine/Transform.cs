@@ -12,10 +12,8 @@ namespace UnityEngine
 		public Vector3 localPosition;
 		public Quaternion localRotation = Quaternion.identity;
 		public Vector3 localScale = Vector3.one;
-		public bool hasChanged;
 
 		public Transform parent { get => _parent; set => SetParent(value, true); }
-		public Transform root { get { var t = this; while (t._parent != null) t = t._parent; return t; } }
 		public int childCount => children.Count;
 		public Transform GetChild(int index) => children[index];
 		public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
@@ -31,10 +29,8 @@ namespace UnityEngine
 			return new Vector3(Div(v.x, localScale.x), Div(v.y, localScale.y), Div(v.z, localScale.z));
 		}
 		static float Div(float a, float b) => b == 0 ? 0 : a / b;
-		public Vector3 TransformDirection(Vector3 d) => rotation * d;
-		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-		public Vector3 TransformVector(Vector3 v) => TransformPoint(v) - TransformPoint(Vector3.zero);
 
+		/// <summary>Composes with the parents: translation, rotation and scale.</summary>
 		public Vector3 position
 		{
 			get => _parent == null ? localPosition : _parent.TransformPoint(localPosition);
@@ -48,36 +44,12 @@ namespace UnityEngine
 		public Vector3 lossyScale => _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale);
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 		public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
-		public Vector3 right { get => rotation * Vector3.right; set => rotation = FromTo(Vector3.right, value); }
-		public Vector3 up { get => rotation * Vector3.up; set => rotation = FromTo(Vector3.up, value); }
-		public Vector3 forward => rotation * Vector3.forward;
-		static Quaternion FromTo(Vector3 a, Vector3 b)
-		{
-			var axis = Vector3.Cross(a, b);
-			return axis.sqrMagnitude < 1e-12f ? (Vector3.Dot(a, b) >= 0 ? Quaternion.identity : Quaternion.AngleAxis(180, Vector3.forward)) : Quaternion.AngleAxis(Vector3.Angle(a, b), axis);
-		}
-
 		public void Rotate(Vector3 euler, Space relativeTo = Space.Self)
 		{
 			var q = Quaternion.Euler(euler);
 			if (relativeTo == Space.Self) localRotation = localRotation * q; else rotation = q * rotation;
 		}
 		public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) => Rotate(new Vector3(x, y, z), relativeTo);
-		public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
-		{
-			var q = Quaternion.AngleAxis(angle, axis);
-			if (relativeTo == Space.Self) localRotation = localRotation * q; else rotation = q * rotation;
-		}
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			var q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
-		}
-		public void Translate(Vector3 v, Space relativeTo = Space.Self) => position += relativeTo == Space.Self ? rotation * v : v;
-		public void Translate(float x, float y, float z, Space relativeTo = Space.Self) => Translate(new Vector3(x, y, z), relativeTo);
-		public void LookAt(Vector3 target) { var d = target - position; if (d.sqrMagnitude > 0) rotation = FromTo(Vector3.forward, d); }
-		public void LookAt(Transform target) => LookAt(target.position);
 
 		public void SetParent(Transform p) => SetParent(p, true);
 		public void SetParent(Transform p, bool worldPositionStays)
@@ -99,8 +71,8 @@ namespace UnityEngine
 			if (!was && now) Engine.Activate(go);
 			else if (was && !now) Engine.Deactivate(go);
 		}
-		public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
 
+		/// <summary>A child by name, or a path of names separated by '/'.</summary>
 		public Transform Find(string n)
 		{
 			var t = this;
@@ -113,8 +85,6 @@ namespace UnityEngine
 			}
 			return t;
 		}
-		[Obsolete] public Transform FindChild(string n) => Find(n);
-		public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t._parent) if (t == p) return true; return false; }
 		public int GetSiblingIndex() => _parent == null ? 0 : _parent.children.IndexOf(this);
 		public void SetSiblingIndex(int i)
 		{
@@ -123,17 +93,14 @@ namespace UnityEngine
 		}
 		public void SetAsFirstSibling() => SetSiblingIndex(0);
 		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-		public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null, true); }
 	}
 
+	/// <summary>anchoredPosition is the x/y of localPosition; rect is sizeDelta plus the anchors' share of the parent's rect (the screen at the top).</summary>
 	public class RectTransform : Transform
 	{
-		public enum Axis { Horizontal, Vertical }
-		public enum Edge { Left, Right, Top, Bottom }
 		public Vector2 anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f), pivot = new Vector2(0.5f, 0.5f);
 		public Vector2 sizeDelta = new Vector2(100, 100);
 		public Vector2 anchoredPosition { get => new Vector2(localPosition.x, localPosition.y); set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
-		public Vector3 anchoredPosition3D { get => localPosition; set => localPosition = value; }
 		Vector2 ParentSize => _parent is RectTransform p ? p.rect.size : new Vector2(Screen.width, Screen.height);
 		public Rect rect
 		{
@@ -143,20 +110,6 @@ namespace UnityEngine
 				if (anchorMin != anchorMax) s += Vector2.Scale(anchorMax - anchorMin, ParentSize);
 				return new Rect(-pivot.x * s.x, -pivot.y * s.y, s.x, s.y);
 			}
-		}
-		public Vector2 offsetMin { get => -Vector2.Scale(sizeDelta, pivot); set { var d = value - offsetMin; sizeDelta -= d; anchoredPosition += Vector2.Scale(d, Vector2.one - pivot); } }
-		public Vector2 offsetMax { get => Vector2.Scale(sizeDelta, Vector2.one - pivot); set { var d = value - offsetMax; sizeDelta += d; anchoredPosition += Vector2.Scale(d, pivot); } }
-		public void SetSizeWithCurrentAnchors(Axis axis, float size)
-		{
-			int i = (int)axis; var s = sizeDelta;
-			s[i] = size - (anchorMax[i] - anchorMin[i]) * ParentSize[i];
-			sizeDelta = s;
-		}
-		public void GetWorldCorners(Vector3[] corners)
-		{
-			var r = rect;
-			corners[0] = TransformPoint(new Vector3(r.xMin, r.yMin)); corners[1] = TransformPoint(new Vector3(r.xMin, r.yMax));
-			corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax)); corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
 		}
 		internal void CopyRect(RectTransform o) { anchorMin = o.anchorMin; anchorMax = o.anchorMax; pivot = o.pivot; sizeDelta = o.sizeDelta; }
 	}

@@ -1,17 +1,21 @@
 // Stands in for UnityEngine.Events: UnityAction delegates and UnityEvent with runtime listeners only.
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
 
-	/// <summary>Listeners run in the order added; AddListener never replaces. A clone starts without listeners.</summary>
+	/// <summary>
+	/// Listeners run in the order added; AddListener never replaces. They are kept outside the event's
+	/// fields, so a cloned event starts without them, as runtime listeners in Unity.
+	/// </summary>
 	[System.Serializable]
 	public class UnityEvent
 	{
-		[System.NonSerialized] List<UnityAction> calls;
-		List<UnityAction> Calls { get { return calls ?? (calls = new List<UnityAction>()); } }
+		static readonly ConditionalWeakTable<UnityEvent, List<UnityAction>> listeners = new ConditionalWeakTable<UnityEvent, List<UnityAction>>();
+		List<UnityAction> Calls { get { return listeners.GetOrCreateValue(this); } }
 
 		public void AddListener(UnityAction call) { Calls.Add(call); }
 		public void RemoveListener(UnityAction call) { Calls.RemoveAll(c => c == call); }
@@ -23,8 +27,8 @@ namespace UnityEngine.Events
 	[System.Serializable]
 	public class UnityEvent<T0>
 	{
-		[System.NonSerialized] List<UnityAction<T0>> calls;
-		List<UnityAction<T0>> Calls { get { return calls ?? (calls = new List<UnityAction<T0>>()); } }
+		static readonly ConditionalWeakTable<UnityEvent<T0>, List<UnityAction<T0>>> listeners = new ConditionalWeakTable<UnityEvent<T0>, List<UnityAction<T0>>>();
+		List<UnityAction<T0>> Calls { get { return listeners.GetOrCreateValue(this); } }
 
 		public void AddListener(UnityAction<T0> call) { Calls.Add(call); }
 		public void RemoveListener(UnityAction<T0> call) { Calls.RemoveAll(c => c == call); }

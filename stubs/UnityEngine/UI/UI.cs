@@ -11,6 +11,7 @@ namespace UnityEngine
 
 namespace UnityEngine.UI
 {
+	[RequireComponent(typeof(CanvasRenderer))]
 	public abstract class Graphic : MonoBehaviour
 	{
 		static Material defaultMaterial;
