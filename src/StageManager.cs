@@ -29,11 +29,9 @@ public class StageManager
 		}
 	}
 
-	public string stage;
 	public HordeManager hordeManager;
 
 	public StageManager(string stage, bool endlessHordes, HordePersistenceData hordePersistenceData) {
-		this.stage = stage;
 		StageData data = FindStageData(stage);
 		string hordes = data != null && !string.IsNullOrEmpty(data.hordes) ? data.hordes : stage;
 		hordeManager = new HordeManager(ConfigData.Instance.GetHordeData(hordes), endlessHordes, hordePersistenceData);
