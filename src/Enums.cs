@@ -65,6 +65,7 @@ public enum GameResourceAudioName {
 	sfxPlayerHurt,
 	sfxBullet,
 	sfxPowerUp,
+	sfxFinalAttack,
 }
 
 /// <summary>

@@ -30,6 +30,13 @@ public class HordeManager
 	public HordeManager(HordeData[] hordes, bool endless, HordePersistenceData data) {
 		this.hordes = hordes;
 		this.endless = endless;
+		// Power-up types are checked here rather than in MetaGame.TestAll: the check reads the
+		// Translator, which may first load only after GameResources.PreLoad.
+		foreach(HordeData horde in hordes ?? new HordeData[0]) {
+			foreach(HordePowerUp powerUp in horde.spawnPowerUps ?? new HordePowerUp[0]) {
+				try { HordePowerUp.ValidateData(powerUp); } catch(Exception e) { Debug.LogError("horde power-up: " + e.Message); }
+			}
+		}
 		if(data != null) {
 			hordeIndex = data.hordeIndex;
 			isWaveCounted = data.isWaveCounted;

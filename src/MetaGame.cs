@@ -105,9 +105,6 @@ public class MetaGame {
 			hordes.AddRange(ConfigData.Instance.data.attackWaves.Values);
 			for(int i = 0; i < hordes.Count; i++) {
 				if(hordes[i].catchupWaves != null) hordes.AddRange(hordes[i].catchupWaves);
-				foreach(HordePowerUp powerUp in hordes[i].spawnPowerUps ?? new HordePowerUp[0]) {
-					try { HordePowerUp.ValidateData(powerUp); } catch(Exception e) { Debug.LogError("horde power-up: " + e.Message); }
-				}
 				foreach(HordeInGameLoot loot in hordes[i].spawnLootInGame ?? new HordeInGameLoot[0]) {
 					try { HordeInGameLoot.ValidateData(loot); } catch(Exception e) { Debug.LogError("horde in-game loot: " + e.Message); }
 				}
