@@ -12,7 +12,6 @@ namespace UnityEngine
 		public float pitch = 1f;
 		public bool loop;
 		public bool playOnAwake = true;
-		public bool mute;
 		bool playing;
 		float endTime;
 
@@ -26,8 +25,6 @@ namespace UnityEngine
 			if (playing) endTime = Time.unscaledTime + delay + clip.length;
 		}
 
-		public void PlayOneShot(AudioClip oneShot, float volumeScale = 1f) { }
 		public void Stop() { playing = false; }
-		public void Pause() { playing = false; }
 	}
 }

@@ -13,7 +13,6 @@ namespace UnityEngine
 	{
 		public Sprite sprite;
 		public Color color = Color.white;
-		public bool flipX;
 	}
 
 	public class LineRenderer : Renderer
@@ -22,15 +21,9 @@ namespace UnityEngine
 		public float startWidth = 1f, endWidth = 1f;
 		Vector3[] positions = new Vector3[0];
 
-		public int positionCount
-		{
-			get { return positions.Length; }
-			set { System.Array.Resize(ref positions, value); }
-		}
-
 		public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
 		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
-		public void SetVertexCount(int count) { positionCount = count; }
+		public void SetVertexCount(int count) { System.Array.Resize(ref positions, count); }
 		public void SetPosition(int index, Vector3 position) { positions[index] = position; }
 	}
 
@@ -38,7 +31,6 @@ namespace UnityEngine
 	{
 		public string text = "";
 		public Color color = Color.white;
-		public int fontSize;
 	}
 
 	public class ParticleSystem : Component

@@ -18,7 +18,6 @@ namespace UnityEngine.Events
 		List<UnityAction> Calls { get { return listeners.GetOrCreateValue(this); } }
 
 		public void AddListener(UnityAction call) { Calls.Add(call); }
-		public void RemoveListener(UnityAction call) { Calls.RemoveAll(c => c == call); }
 		public void RemoveAllListeners() { Calls.Clear(); }
 		/// <summary>Changes made by a listener apply from the next Invoke.</summary>
 		public void Invoke() { foreach (UnityAction c in Calls.ToArray()) c(); }
@@ -31,7 +30,6 @@ namespace UnityEngine.Events
 		List<UnityAction<T0>> Calls { get { return listeners.GetOrCreateValue(this); } }
 
 		public void AddListener(UnityAction<T0> call) { Calls.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { Calls.RemoveAll(c => c == call); }
 		public void RemoveAllListeners() { Calls.Clear(); }
 		public void Invoke(T0 arg0) { foreach (UnityAction<T0> c in Calls.ToArray()) c(arg0); }
 	}
