@@ -68,12 +68,12 @@ public class MarketUI : SingletonBehaviour<MarketUI>
 
     void AddItems()
     {
-        // With the current character still locked no items are created and items stays null.
+        // With the current character still locked no items are created and items stays empty.
+        items = new List<MarketItemUI>();
         if(!MetaGame.Instance.IsCharacterUnlocked(MetaGame.Instance.character))
         {
             return;
         }
-        items = new List<MarketItemUI>();
         var adFreeContinuesItemUI = UIManager.Instance.InstantiateAsChildOf("Prefabs/UI/MarketItemUI", itemsContainer.transform).GetComponent<MarketItemUI>();
         adFreeContinuesItemUI.Init(Market.ADS_FREE_CONTINUES, delegate
                                    {
