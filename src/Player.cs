@@ -561,7 +561,8 @@ public class Player : MonoBehaviour
 
 		Debug.Log("Player hurt by " + sourceName);
 		IsLiveLost = true;
-		livesLeft = Mathf.Max(0, livesLeft - Mathf.Max(1, (int)damage));
+		// The tutorial cannot be lost: a hit there costs no life, so MatchUI's tutorial help follows it.
+		if (!SingletonBehaviour<Match>.Instance.IsTutorial) livesLeft = Mathf.Max(0, livesLeft - Mathf.Max(1, (int)damage));
 		actions.Clear();
 		if (pathRecorder.IsRecording())
 		{
