@@ -79,6 +79,13 @@ public static class GameRun
 
 	public static void Run(float seconds) { Engine.Run(seconds); }
 
+	/// <summary>Frames paced with real time until the connection monitor has the time server's reply.</summary>
+	public static void WaitForServerTime()
+	{
+		var monitor = SingletonBehaviour<InternetConnectionMonitor>.Instance;
+		Assert.True(RunUntil(() => { System.Threading.Thread.Sleep(2); return monitor.IsConnected && monitor.IsLastServerTimeAvailable; }, 30), "no server time");
+	}
+
 	/// <summary>A tap on a button that the screen holds in a serialized field.</summary>
 	public static void Click(object screen, string buttonField)
 	{

@@ -161,7 +161,9 @@ public class MatchTests
 	public void StagesUnlockOnceEnoughQuestSetsAreDone()
 	{
 		GameRun.Launch();
+		GameRun.WaitForServerTime();
 		Quests quests = Quests.Instance;
+		quests.CheckGenerateNewQuests();
 		Assert.True(StageManager.IsStageAvailableAndUnlocked("dojo"));
 		Assert.False(StageManager.IsStageAvailableAndUnlocked("forest"));	// first set under way
 		foreach (QuestBase q in quests.currentQuests) q.data.completed = true;

@@ -13,12 +13,6 @@ public class QuestTests
 	static string T(Translator.TranslatorKeys key) { return Translator.Instance.Translate(key); }
 
 	/// <summary>Frames outrun real time, so each waits a little for the loopback time server's reply.</summary>
-	internal static void Connect()
-	{
-		var monitor = SingletonBehaviour<InternetConnectionMonitor>.Instance;
-		Assert.True(GameRun.RunUntil(() => { Thread.Sleep(2); return monitor.IsConnected && monitor.IsLastServerTimeAvailable; }, 30), "no server time");
-	}
-
 	static void SetServerTime(DateTime time)
 	{
 		var monitor = SingletonBehaviour<InternetConnectionMonitor>.Instance;
@@ -36,7 +30,7 @@ public class QuestTests
 	public void QuestSetsAreGivenCountedInMatchesCollectedAndRenewedAfterTheResetTime()
 	{
 		GameRun.Launch();
-		Connect();
+		GameRun.WaitForServerTime();
 		GameRun.Click(MainMenuUI.Instance, "questsButton");
 		Assert.Equal(new[] { "KillEnemies", "CollectLoot", "CompleteGames" }, Types());
 		Assert.Equal(3, Items().Length);
@@ -94,7 +88,7 @@ public class QuestTests
 		GameRun.Click(QuestMenuUI.Instance, "homeButton");
 		Assert.True(GameRun.RunUntil(() => !QuestMenuUI.HasInstance, 2));
 		Q.metagameData.currentQuestsResetTime = DateTime.Now.AddSeconds(-1);
-		Connect();
+		GameRun.WaitForServerTime();
 		GameRun.Click(MainMenuUI.Instance, "questsButton");
 		Assert.Equal(new[] { "ReachWave", "GetOneComboOfSize", "UsePaidShrine" }, Types());
 		Assert.Equal(2, Q.metagameData.numQuest);
@@ -105,7 +99,7 @@ public class QuestTests
 	public void AQuestIsReplacedAfterARewardedAdAndTheSwapRestsTillTomorrow()
 	{
 		GameRun.Launch();
-		Connect();
+		GameRun.WaitForServerTime();
 		Q.metagameData.numQuest = ConfigData.Instance.data.initialQuests.Length;
 		Q.GenerateNewQuests();
 		GameRun.Click(MainMenuUI.Instance, "questsButton");
@@ -153,7 +147,7 @@ public class QuestTests
 	public void TheResetTimeWaitsForAClockWithin26HoursOfTheServerThenMovesADayAtATime()
 	{
 		GameRun.Launch();
-		Connect();
+		GameRun.WaitForServerTime();
 		Q.CheckGenerateNewQuests();
 		QuestBase first = Q.currentQuests[0];
 		SetServerTime(DateTime.Now.AddHours(-25));

@@ -16,7 +16,7 @@ public class SaveTests
 	public void ProgressIsSavedEncryptedAndALaterLaunchReadsItBack()
 	{
 		GameRun.Launch();
-		QuestTests.Connect();
+		GameRun.WaitForServerTime();
 		GameRun.Click(MainMenuUI.Instance, "questsButton");
 		Quests.Instance.QuestCompleted(Quests.Instance.currentQuests[1]);
 		var meta = MetaGame.Instance;
