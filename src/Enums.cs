@@ -12,25 +12,25 @@ public enum GameResourceName {
 	popupTutorial,
 	replayKitPrefab,
 	// match bears
-	bushidoBear, smallNinja, teleportBear, bigNinja, thiefBear, zombieBear, arrowBear, neoBear, chefBear,
+	smallNinja, teleportBear, bigNinja, thiefBear, zombieBear, arrowBear, neoBear, chefBear,
 	// menu bears
-	bushidoBearMenu, smallNinjaMenu, teleportBearMenu, bigNinjaMenu, thiefBearMenu, zombieBearMenu, arrowBearMenu, neoBearMenu, chefBearMenu,
+	smallNinjaMenu, teleportBearMenu, bigNinjaMenu, thiefBearMenu, zombieBearMenu, arrowBearMenu, neoBearMenu, chefBearMenu,
 	// popup bears
-	bushidoBearPopup, smallNinjaPopup, teleportBearPopup, bigNinjaPopup, thiefBearPopup, zombieBearPopup, arrowBearPopup, neoBearPopup, chefBearPopup,
+	smallNinjaPopup, teleportBearPopup, bigNinjaPopup, thiefBearPopup, zombieBearPopup, arrowBearPopup, neoBearPopup, chefBearPopup,
 	// player cursor and sword trails (swipes), menu icons of the swipes
 	playerCursor,
 	trailDefault, trailFire, trailIce, trailGold, trailShadow, trailRainbow,
 	trailDefaultIcon, trailFireIcon, trailIceIcon, trailGoldIcon, trailShadowIcon, trailRainbowIcon,
 	// enemies and bullets
-	enemyBasic, enemyFast, enemyTank, enemyShooter, enemyThief, enemySummoner, enemyBoss,
-	bulletArrow, bulletShuriken, bulletFireball, bulletPlayer,
+	enemyBasic, enemyFast, enemyTank, enemyShooter,
+	bulletArrow, bulletShuriken, bulletFireball,
 	// loot and power-ups
 	lootCoin, lootCoinBig, lootGem, lootChest,
 	powerUpArmor, powerUpSlowMotion, powerUpInvincibility,
 	// effects
-	fxHit, fxEnemyDeath, fxSummoningCircle, fxLootCollect, fxPowerUp, fxTeleport, fxShadow,
+	fxHit,
 	// stage and quest icons
-	stageIconDojo, stageIconForest, stageIconCastle, stageIconTutorial,
+	stageIconDojo, stageIconForest,
 	questIconEnemy, questIconLoot, questIconCombo, questIconGames, questIconScore, questIconShrine, questIconUpgrade, questIconWave,
 }
 
@@ -62,9 +62,7 @@ public enum GameResourceAudioName {
 	// named by config (enemy hurt/killed, bullets, power-ups)
 	sfxEnemyHit,
 	sfxEnemyKilled,
-	sfxPlayerHurt,
 	sfxBullet,
-	sfxPowerUp,
 	sfxFinalAttack,
 }
 

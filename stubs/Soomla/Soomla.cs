@@ -7,24 +7,16 @@ namespace Soomla.Store
 {
 	public interface IStoreAssets
 	{
-		int GetVersion();
 		VirtualGood[] GetGoods();
-		VirtualCategory[] GetCategories();
-		VirtualCurrency[] GetCurrencies();
-		VirtualCurrencyPack[] GetCurrencyPacks();
 	}
 
 	public abstract class VirtualGood
 	{
-		public string Name;
-		public string Description;
 		public string ID;
 		public PurchaseType PurchaseType;
 
 		protected VirtualGood(string name, string description, string itemId, PurchaseType purchaseType)
 		{
-			Name = name;
-			Description = description;
 			ID = itemId;
 			PurchaseType = purchaseType;
 		}

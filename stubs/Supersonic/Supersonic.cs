@@ -81,18 +81,4 @@ public class SupersonicPlacement
 	public int getRewardAmount() { return rewardAmount; }
 }
 
-public class SupersonicError
-{
-	readonly int code;
-	readonly string description;
-
-	public SupersonicError(int code, string description)
-	{
-		this.code = code;
-		this.description = description;
-	}
-
-	public int getCode() { return code; }
-	public string getDescription() { return description; }
-	public override string ToString() { return code + " : " + description; }
-}
+public class SupersonicError { }

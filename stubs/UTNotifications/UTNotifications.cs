@@ -12,7 +12,7 @@ namespace UTNotifications
 			public DateTime when;
 			/// <summary>Repeat interval in seconds; 0 for a one-off.</summary>
 			public int intervalSeconds;
-			public string title, text;
+			public string text;
 			public int id;
 		}
 
@@ -41,7 +41,7 @@ namespace UTNotifications
 		public void ScheduleNotificationRepeating(DateTime firstTriggerDateTime, int intervalSeconds, string title, string text, int id, IDictionary<string, string> userData = null, string notificationProfile = null)
 		{
 			Scheduled.RemoveAll(n => n.id == id);
-			Scheduled.Add(new ScheduledNotification { when = firstTriggerDateTime, intervalSeconds = intervalSeconds, title = title, text = text, id = id });
+			Scheduled.Add(new ScheduledNotification { when = firstTriggerDateTime, intervalSeconds = intervalSeconds, text = text, id = id });
 		}
 
 		public void CancelAllNotifications()
@@ -62,7 +62,7 @@ namespace UTNotifications
 
 	public class Settings
 	{
-		public enum ShowNotifications { WHEN_CLOSED_OR_IN_BACKGROUND, ALWAYS }
+		public enum ShowNotifications { ALWAYS }
 
 		static Settings instance;
 		public static Settings Instance { get { return instance ?? (instance = new Settings()); } }

@@ -10,7 +10,6 @@ namespace UnityEngine
 	public static class Resources
 	{
 		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-		public static Object Load(string path) => Load(path, typeof(GameObject));
 		public static Object Load(string path, Type type)
 		{
 			string key = type.Name + ":" + path;
@@ -43,9 +42,7 @@ namespace UnityEngine
 	public class TextAsset : Object
 	{
 		readonly byte[] data;
-		public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text); }
 		internal TextAsset(byte[] bytes) { data = bytes; }
-		public byte[] bytes => data;
 		public string text
 		{
 			get
@@ -56,19 +53,14 @@ namespace UnityEngine
 		}
 	}
 
-	public class Texture : Object { public int width, height; }
-	public class Texture2D : Texture { public Texture2D(int width, int height) { this.width = width; this.height = height; } }
+	public class Texture : Object { }
+	public class Texture2D : Texture { public Texture2D(int width, int height) { } }
 	public class Sprite : Object { }
 	public class Shader : Object { public static Shader Find(string name) => new Shader { name = name }; }
-	/// <summary>Keeps its float properties and colour.</summary>
 	public class Material : Object
 	{
-		readonly System.Collections.Generic.Dictionary<string, float> floats = new System.Collections.Generic.Dictionary<string, float>();
-		public Shader shader;
-		public Color color = Color.white;
-		public Material(Shader shader) { this.shader = shader; name = shader?.name ?? "Material"; }
-		public void SetFloat(string name, float value) => floats[name] = value;
-		public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0;
+		public Material(Shader shader) { name = shader?.name ?? "Material"; }
+		public void SetFloat(string name, float value) { }
 	}
 	public class AudioClip : Object { public float length = 1f; }
 }

@@ -8,9 +8,7 @@ namespace UnityEngine
 	/// <summary>Orthographic over the fixed Screen size; rotation is honoured, perspective is not.</summary>
 	public class Camera : Behaviour
 	{
-		public bool orthographic = true;
 		public float orthographicSize = 5;
-		public Color backgroundColor = Color.black;
 		/// <summary>The enabled camera tagged "MainCamera" (else the first enabled one).</summary>
 		public static Camera main => FindObjectsOfType<Camera>().OrderByDescending(c => c.CompareTag("MainCamera")).FirstOrDefault(c => c.enabled);
 		public float aspect => (float)Screen.width / Screen.height;
@@ -27,21 +25,16 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Keeps state, triggers and bools; fires the events Engine.RegisterAnimationEvent lists.</summary>
+	/// <summary>Keeps its state; fires the events Engine.RegisterAnimationEvent lists.</summary>
 	public class Animator : Behaviour
 	{
-		public float speed = 1;
 		internal string state = "";
-		readonly HashSet<string> triggers = new HashSet<string>();
-		readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
 		public void Play(string stateName) { state = stateName; Engine.AnimationFired(this, stateName); }
-		public void SetTrigger(string name) { triggers.Add(name); Engine.AnimationFired(this, name); }
-		public void ResetTrigger(string name) => triggers.Remove(name);
-		public void SetBool(string name, bool value) => bools[name] = value;
-		public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
+		public void SetTrigger(string name) => Engine.AnimationFired(this, name);
+		public void SetBool(string name, bool value) { }
 	}
 
-	public enum CollisionDetectionMode2D { Discrete, Continuous }
+	public enum CollisionDetectionMode2D { Continuous }
 
 	public class Rigidbody2D : Component
 	{

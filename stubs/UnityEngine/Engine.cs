@@ -125,12 +125,6 @@ namespace UnityEngine
 			return any;
 		}
 
-		/// <summary>Sends OnApplicationPause(paused) to every live behaviour (for the host).</summary>
-		public static void SendApplicationPause(bool paused)
-		{
-			foreach (var g in objects.Where(g => g.Live).ToArray()) SendToObject(g, "OnApplicationPause", paused);
-		}
-
 		// ---- lifecycle ----
 		internal static Component AddComponent(GameObject g, Type type, bool wake)
 		{
@@ -141,8 +135,7 @@ namespace UnityEngine
 			}
 			if (type.IsAbstract || !typeof(Component).IsAssignableFrom(type)) { Debug.LogError("Cannot add component of type " + type); return null; }
 			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (var t in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-					if (t != null && g.GetComponent(t) == null) AddComponent(g, t, wake);
+				if (g.GetComponent(rc.m_Type0) == null) AddComponent(g, rc.m_Type0, wake);
 			if (type.Namespace == "UnityEngine.UI" && !(g.tr is RectTransform)) SwapToRect(g);
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.go = g;

@@ -5,10 +5,8 @@ namespace UnityEngine
 {
 	public class GUIContent
 	{
-		public string text = "";
 		public static GUIContent none => new GUIContent("");
-		public GUIContent() { }
-		public GUIContent(string text) { this.text = text; }
+		public GUIContent(string text) { }
 	}
 	public class GUIStyle { public int fontSize; }
 	public class GUISkin : Object { public GUIStyle label = new GUIStyle(), box = new GUIStyle(), button = new GUIStyle(), textArea = new GUIStyle(); }
@@ -36,12 +34,10 @@ namespace UnityEngine
 		}
 
 		public static bool Button(Rect position, string text) => Clicked(position);
-		public static bool Button(Rect position, GUIContent content) => Clicked(position);
 		public static void Box(Rect position, string text) { }
 		public static void Box(Rect position, GUIContent content) { }
 		public static void Label(Rect position, string text) { }
 		public static string TextArea(Rect position, string text) => text;
-		public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect) => BeginScrollView(position, scrollPosition, viewRect, false, false);
 		public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect, bool alwaysShowHorizontal, bool alwaysShowVertical)
 		{
 			var (o, _) = areas.Count > 0 ? areas.Peek() : (Vector2.zero, default);

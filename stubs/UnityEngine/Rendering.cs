@@ -7,8 +7,6 @@ namespace UnityEngine
 		public Material material;
 	}
 
-	public class MeshRenderer : Renderer { }
-
 	public class SpriteRenderer : Renderer
 	{
 		public Sprite sprite;
@@ -17,14 +15,10 @@ namespace UnityEngine
 
 	public class LineRenderer : Renderer
 	{
-		public Color startColor = Color.white, endColor = Color.white;
-		public float startWidth = 1f, endWidth = 1f;
-		Vector3[] positions = new Vector3[0];
-
-		public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
-		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
-		public void SetVertexCount(int count) { System.Array.Resize(ref positions, count); }
-		public void SetPosition(int index, Vector3 position) { positions[index] = position; }
+		public void SetColors(Color start, Color end) { }
+		public void SetWidth(float start, float end) { }
+		public void SetVertexCount(int count) { }
+		public void SetPosition(int index, Vector3 position) { }
 	}
 
 	public class TextMesh : Component
@@ -41,12 +35,8 @@ namespace UnityEngine
 		public Color startColor = Color.white;
 	}
 
-	/// <summary>Alpha is kept apart from the graphic's color, as in Unity.</summary>
 	public class CanvasRenderer : Component
 	{
-		float alpha = 1f;
-
-		public void SetAlpha(float value) { alpha = value; }
-		public float GetAlpha() { return alpha; }
+		public void SetAlpha(float value) { }
 	}
 }

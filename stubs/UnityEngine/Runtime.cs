@@ -20,7 +20,6 @@ namespace UnityEngine
 		internal Coroutine() { }
 	}
 	public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
 		public abstract bool keepWaiting { get; }
@@ -29,10 +28,7 @@ namespace UnityEngine
 		public void Reset() { }
 	}
 	/// <summary>Loads are done at once.</summary>
-	public class AsyncOperation : YieldInstruction
-	{
-		public bool isDone => true;
-	}
+	public class AsyncOperation : YieldInstruction { }
 
 	public static class Time
 	{
@@ -54,10 +50,7 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		UpArrow = 273, DownArrow, RightArrow, LeftArrow, Menu = 319, Mouse0 = 323, Mouse1, Mouse2
+		Escape = 27
 	}
 
 	/// <summary>Mouse and keys from the host or tests: SetMouse and PressKey take effect on the next Engine.Step.</summary>
@@ -90,18 +83,14 @@ namespace UnityEngine
 		internal static void Reset() { EndFrame(); pressed = nextPressed = nextDown = nextUp = false; nextKeys.Clear(); mousePosition = Vector3.zero; }
 	}
 
-	public enum LogType { Error, Assert, Warning, Log, Exception }
+	public enum LogType { Error, Warning, Log, Exception }
 
 	public static class Debug
 	{
 		static readonly object gate = new object();
 		public static void Log(object message) => Write(LogType.Log, message);
-		public static void Log(object message, Object context) => Write(LogType.Log, message);
 		public static void LogWarning(object message) => Write(LogType.Warning, message);
-		public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
 		public static void LogError(object message) => Write(LogType.Error, message);
-		public static void LogError(object message, Object context) => Write(LogType.Error, message);
-		public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
 		public static void LogException(Exception e) => Write(LogType.Exception, e.GetType().Name + ": " + e.Message, e.StackTrace ?? "");
 		public static void LogException(Exception e, Object context) => LogException(e);
 
@@ -117,21 +106,19 @@ namespace UnityEngine
 		}
 	}
 
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
-	public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown, Hungarian = 18 }
-	public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
+	public enum RuntimePlatform { IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+	public enum SystemLanguage { Chinese, English, French, German, Italian, Japanese, Korean, Portuguese, Russian, Spanish }
+	public enum ThreadPriority { Normal = 2, High = 4 }
 
 	public static class Application
 	{
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
 		public static event LogCallback logMessageReceived;
 		public static bool isEditor => false;
-		public static bool isPlaying => true;
 		/// <summary>Settable for the host and tests; a desktop player by default.</summary>
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
 		public static SystemLanguage systemLanguage { get; set; } = FromCulture();
-		public static string version = "1.0", productName = "Game", companyName = "Studio", identifier = "com.studio.game", unityVersion = "5.6.0f3";
-		public static int targetFrameRate = 30;
+		public static string productName = "Game", companyName = "Studio";
 		public static ThreadPriority backgroundLoadingPriority = ThreadPriority.Normal;
 		/// <summary>GAME_DATA_PATH overrides the folder.</summary>
 		public static string persistentDataPath
@@ -226,7 +213,6 @@ namespace UnityEngine
 		public static float GetFloat(string key, float defaultValue = 0) => Get(key, 'f', out var v) ? float.Parse(v, CultureInfo.InvariantCulture) : defaultValue;
 		public static string GetString(string key, string defaultValue = "") => Get(key, 's', out var v) ? v : defaultValue;
 		public static bool HasKey(string key) => D.ContainsKey(key);
-		public static void DeleteKey(string key) { if (D.Remove(key)) Save(); }
 		public static void DeleteAll() { D.Clear(); Save(); }
 		internal static void Reset() => data = null;
 		public static void Save()
@@ -248,11 +234,9 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0, m_Type1, m_Type2;
+		public Type m_Type0;
 		public RequireComponent(Type t) { m_Type0 = t; }
-		public RequireComponent(Type t, Type t2) { m_Type0 = t; m_Type1 = t2; }
-		public RequireComponent(Type t, Type t2, Type t3) { m_Type0 = t; m_Type1 = t2; m_Type2 = t3; }
 	}
 	public class PropertyAttribute : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : PropertyAttribute { public RangeAttribute(float min, float max) { } }
 }

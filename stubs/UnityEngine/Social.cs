@@ -1,4 +1,4 @@
-// Stands in for Unity's engine API: Social (the sign-in service; the local user authenticates, reports are kept in memory), WWW, Network, AndroidJava*.
+// Stands in for Unity's engine API: Social (the sign-in service; the local user authenticates, achievement reports are kept in memory), WWW, Network, AndroidJava*.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,8 +9,7 @@ using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine.SocialPlatforms
 {
-	public interface IUserProfile { string userName { get; } string id { get; } }
-	public interface ILocalUser : IUserProfile
+	public interface ILocalUser
 	{
 		void Authenticate(Action<bool> callback);
 		bool authenticated { get; }
@@ -18,7 +17,6 @@ namespace UnityEngine.SocialPlatforms
 	public interface IAchievement
 	{
 		string id { get; set; }
-		double percentCompleted { get; set; }
 		bool completed { get; }
 	}
 }
@@ -30,8 +28,6 @@ namespace UnityEngine
 		class LocalUser : ILocalUser
 		{
 			public bool authenticated { get; set; }
-			public string userName => authenticated ? "Player" : "";
-			public string id => authenticated ? "local-player" : "0";
 			public void Authenticate(Action<bool> callback) { authenticated = true; Debug.Log("Social: local user authenticated"); callback?.Invoke(true); }
 		}
 		class Achievement : IAchievement
@@ -42,7 +38,6 @@ namespace UnityEngine
 		}
 		static readonly LocalUser user = new LocalUser();
 		static readonly Dictionary<string, Achievement> achievements = new Dictionary<string, Achievement>();
-		static readonly Dictionary<string, long> scores = new Dictionary<string, long>();
 
 		public static ILocalUser localUser => user;
 		/// <summary>The sign-in service's sign-out (the platform plug-in's, reached through Social here).</summary>
@@ -56,17 +51,15 @@ namespace UnityEngine
 			Debug.Log("Social.ReportProgress " + achievementID + " " + progress);
 			callback?.Invoke(true);
 		}
-		/// <summary>Keeps the best score per board.</summary>
 		public static void ReportScore(long score, string board, Action<bool> callback)
 		{
 			if (!user.authenticated) { callback?.Invoke(false); return; }
-			if (!scores.TryGetValue(board, out var s) || s < score) scores[board] = score;
 			Debug.Log("Social.ReportScore " + board + " " + score);
 			callback?.Invoke(true);
 		}
 		public static void ShowLeaderboardUI() => Debug.Log("Social.ShowLeaderboardUI");
 		public static void ShowAchievementsUI() => Debug.Log("Social.ShowAchievementsUI");
-		internal static void Reset() { user.authenticated = false; achievements.Clear(); scores.Clear(); }
+		internal static void Reset() { user.authenticated = false; achievements.Clear(); }
 	}
 
 	/// <summary>Does the real HTTP request in the background and logs it.</summary>
@@ -74,19 +67,10 @@ namespace UnityEngine
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 		volatile bool done;
-		byte[] data = new byte[0];
-		public string url { get; }
-		public string error { get; private set; }
-		public bool isDone => done;
-		public byte[] bytes => data;
-		public string text => System.Text.Encoding.UTF8.GetString(data);
 		public override bool keepWaiting => !done;
 
-		public WWW(string url) : this(url, null, null) { }
-		public WWW(string url, byte[] postData) : this(url, postData, null) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
-			this.url = url;
 			Debug.Log("WWW " + (postData == null ? "GET " : "POST ") + url);
 			Task.Run(async () =>
 			{
@@ -97,13 +81,9 @@ namespace UnityEngine
 					if (headers != null)
 						foreach (var h in headers)
 							if (!req.Headers.TryAddWithoutValidation(h.Key, h.Value)) req.Content?.Headers.TryAddWithoutValidation(h.Key, h.Value);
-					using (var resp = await client.SendAsync(req))
-					{
-						data = await resp.Content.ReadAsByteArrayAsync();
-						if (!resp.IsSuccessStatusCode) error = (int)resp.StatusCode + " " + resp.ReasonPhrase;
-					}
+					using (await client.SendAsync(req)) { }
 				}
-				catch (Exception e) { error = e.Message; }
+				catch (Exception) { }
 				done = true;
 			});
 		}
@@ -134,9 +114,7 @@ namespace UnityEngine
 	public class AndroidJavaObject : IDisposable
 	{
 		public AndroidJavaObject(string className, params object[] args) { }
-		public T Call<T>(string methodName, params object[] args) => default;
 		public T CallStatic<T>(string methodName, params object[] args) => default;
-		public T GetStatic<T>(string fieldName) => default;
 		public void Dispose() { }
 	}
 	public class AndroidJavaClass : AndroidJavaObject { public AndroidJavaClass(string className) : base(className) { } }

@@ -15,7 +15,6 @@ namespace UnityEngine
 
 		public Transform parent { get => _parent; set => SetParent(value, true); }
 		public int childCount => children.Count;
-		public Transform GetChild(int index) => children[index];
 		public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
 		public Vector3 TransformPoint(Vector3 p)
@@ -43,13 +42,6 @@ namespace UnityEngine
 		}
 		public Vector3 lossyScale => _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale);
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-		public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
-		public void Rotate(Vector3 euler, Space relativeTo = Space.Self)
-		{
-			var q = Quaternion.Euler(euler);
-			if (relativeTo == Space.Self) localRotation = localRotation * q; else rotation = q * rotation;
-		}
-		public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) => Rotate(new Vector3(x, y, z), relativeTo);
 
 		public void SetParent(Transform p) => SetParent(p, true);
 		public void SetParent(Transform p, bool worldPositionStays)
@@ -92,7 +84,6 @@ namespace UnityEngine
 			var l = _parent.children; l.Remove(this); l.Insert(Math.Clamp(i, 0, l.Count), this);
 		}
 		public void SetAsFirstSibling() => SetSiblingIndex(0);
-		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 	}
 
 	/// <summary>anchoredPosition is the x/y of localPosition; rect is sizeDelta plus the anchors' share of the parent's rect (the screen at the top).</summary>

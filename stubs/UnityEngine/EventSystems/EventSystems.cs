@@ -4,8 +4,8 @@ namespace UnityEngine.EventSystems
 	public class PointerEventData { }
 
 	public interface IEventSystemHandler { }
-	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
-	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
-	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
-	public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+	public interface IPointerDownHandler : IEventSystemHandler { }
+	public interface IBeginDragHandler : IEventSystemHandler { }
+	public interface IDragHandler : IEventSystemHandler { }
+	public interface IEndDragHandler : IEventSystemHandler { }
 }

@@ -30,7 +30,6 @@ namespace UnityEngine.Events
 		List<UnityAction<T0>> Calls { get { return listeners.GetOrCreateValue(this); } }
 
 		public void AddListener(UnityAction<T0> call) { Calls.Add(call); }
-		public void RemoveAllListeners() { Calls.Clear(); }
 		public void Invoke(T0 arg0) { foreach (UnityAction<T0> c in Calls.ToArray()) c(arg0); }
 	}
 }

@@ -51,9 +51,7 @@ namespace UnityEngine.UI
 	public class AnimationTriggers
 	{
 		public string normalTrigger = "Normal";
-		public string highlightedTrigger = "Highlighted";
 		public string pressedTrigger = "Pressed";
-		public string disabledTrigger = "Disabled";
 	}
 
 	public class Selectable : MonoBehaviour
@@ -99,13 +97,11 @@ namespace UnityEngine.UI
 	{
 		public RectTransform content;
 		public float horizontalNormalizedPosition;
-		public float verticalNormalizedPosition = 1f;
 	}
 
 	public class LayoutElement : MonoBehaviour
 	{
 		public float preferredWidth = -1f;
-		public float preferredHeight = -1f;
 	}
 
 	public class ContentSizeFitter : MonoBehaviour { }
