@@ -264,6 +264,8 @@ public class OptionsTests
 		scheduled.Clear();
 		Manager.Instance.SetNotificationsEnabled(true);
 		Launch();
+		GameRun.WaitForServerTime();
+		Quests.Instance.CheckGenerateNewQuests();
 		Cheat(6);
 		var reminder = Assert.Single(scheduled);
 		Assert.Equal(Tr(T.NotificationQuestReminder), reminder.text);
@@ -285,6 +287,8 @@ public class OptionsTests
 		var scheduled = Manager.Instance.Scheduled;
 		Manager.Instance.SetNotificationsEnabled(true);
 		Launch();
+		GameRun.WaitForServerTime();
+		Quests.Instance.CheckGenerateNewQuests();
 		Cheat(7);
 		GameRun.Click(MainMenuUI.Instance, "questsButton");
 		Assert.True(GameRun.RunUntil(() => QuestMenuUI.HasInstance, 2));
