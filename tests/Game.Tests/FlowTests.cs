@@ -6,21 +6,6 @@ public class FlowTests
 {
 	class Owner : MonoBehaviour { }
 
-	/// <summary>Main menu -> stages -> start screen -> start, each screen's fade let finish first.</summary>
-	static Match StartStageMatch()
-	{
-		GameRun.Run(1);
-		GameRun.Click(MainMenuUI.Instance, "playButton");
-		Assert.True(GameRun.RunUntil(() => StagesUI.HasInstance, 3));
-		GameRun.Run(1);
-		GameRun.Click(StagesUI.Instance, "continueButton");
-		Assert.True(GameRun.RunUntil(() => GameStartUI.HasInstance, 3));
-		GameRun.Run(1);
-		GameRun.Click(GameStartUI.Instance, "startButton");
-		Assert.True(GameRun.RunUntil(() => MatchUI.HasInstance, 3));
-		return Match.Instance;
-	}
-
 	/// <summary>Hurts the bear until it has no life left (restarting after each lost one); ends on the continue screen.</summary>
 	static GameContinueUI LoseAllLives()
 	{
@@ -50,7 +35,7 @@ public class FlowTests
 		GameRun.WaitForServerTime();
 		Quests.Instance.CheckGenerateNewQuests();
 		Assert.False(Quests.Instance.isWaitingForNextQuests);
-		var match = StartStageMatch();
+		var match = GameRun.StartStageMatch();
 		GameRun.Run(2);
 		MatchUI.Instance.pauseButton.GetComponent<UIButtonDown>().OnPointerDown(null);
 		GameRun.Run(0.2f);
@@ -92,7 +77,7 @@ public class FlowTests
 	{
 		GameRun.Launch();
 		MetaGame.Instance.SetCharacterSkill("teleportBear", SkillTypes.isUnlocked, 1);
-		var match = StartStageMatch();
+		var match = GameRun.StartStageMatch();
 		Assert.Equal("smallNinja", match.player.data.key);
 		var screen = LoseAllLives();
 		Assert.False(MetaGame.Instance.IsCharacterSelectable("smallNinja"));
@@ -124,7 +109,7 @@ public class FlowTests
 	public void GivingUpOnTheContinueScreenEndsTheGame()
 	{
 		GameRun.Launch();
-		StartStageMatch();
+		GameRun.StartStageMatch();
 		GameRun.Click(LoseAllLives(), "gameEndButton");
 		Assert.True(GameRun.RunUntil(() => GameEndStatsUI.HasInstance && !Match.HasInstance, 3));
 		Assert.Equal(1, MetaGame.Instance.numGamesCompleted);
@@ -135,7 +120,7 @@ public class FlowTests
 	public void AnAdCutShortByTheAppClosingResumesTheMatchAtTheNextLaunch()
 	{
 		GameRun.Launch();
-		var match = StartStageMatch();
+		var match = GameRun.StartStageMatch();
 		match.player.invincible = true;
 		Assert.True(GameRun.RunUntil(() => { match.enemyFactory.HurtAll(99); return match.matchStats.numWave >= 2; }, 60));
 		match.player.invincible = false;

@@ -79,6 +79,21 @@ public static class GameRun
 
 	public static void Run(float seconds) { Engine.Run(seconds); }
 
+	/// <summary>Main menu -> stages -> start screen -> start, each screen's fade let finish first.</summary>
+	public static Match StartStageMatch()
+	{
+		Run(1);
+		Click(MainMenuUI.Instance, "playButton");
+		Assert.True(RunUntil(() => StagesUI.HasInstance, 3));
+		Run(1);
+		Click(StagesUI.Instance, "continueButton");
+		Assert.True(RunUntil(() => GameStartUI.HasInstance, 3));
+		Run(1);
+		Click(GameStartUI.Instance, "startButton");
+		Assert.True(RunUntil(() => MatchUI.HasInstance, 3));
+		return SingletonBehaviour<Match>.Instance;
+	}
+
 	/// <summary>Frames paced with real time until the connection monitor has the time server's reply.</summary>
 	public static void WaitForServerTime()
 	{

@@ -120,11 +120,7 @@ public class MetaScreensTests
 	public void AnAdAfterAGameOpensAFreeDonationThatWaitsForItsTime()
 	{
 		GameRun.Launch();
-		var stages = Open<StagesUI>("playButton");
-		GameRun.Click(stages, "continueButton");
-		Assert.True(GameRun.RunUntil(() => GameStartUI.HasInstance, 5));
-		GameRun.Run(1);
-		GameRun.Click(GameStartUI.Instance, "startButton");
+		GameRun.StartStageMatch();
 		Assert.True(GameRun.RunUntil(() => GameContinueUI.HasInstance, 60));
 		GameRun.Run(1);
 		GameRun.Click(GameContinueUI.Instance, "gameEndButton");

@@ -40,14 +40,7 @@ public class QuestTests
 
 		var completed = new List<QuestBase>();
 		Quests.OnQuestCompleted += completed.Add;
-		GameRun.Click(MainMenuUI.Instance, "playButton");
-		Assert.True(GameRun.RunUntil(() => StagesUI.HasInstance, 3));
-		GameRun.Run(1);
-		GameRun.Click(StagesUI.Instance, "continueButton");
-		Assert.True(GameRun.RunUntil(() => GameStartUI.HasInstance, 3));
-		GameRun.Run(1);
-		GameRun.Click(GameStartUI.Instance, "startButton");
-		var match = SingletonBehaviour<Match>.Instance;
+		var match = GameRun.StartStageMatch();
 		QuestBase kills = Q.currentQuests[0];
 		for (int i = 0; i < 30 && !kills.data.completed; i++)
 		{
