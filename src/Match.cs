@@ -188,7 +188,6 @@ public class Match : SingletonBehaviour<Match>
 		MetaGame.Instance.cash += matchStats.coins;
 		MetaGame.Instance.numGamesCompleted++;
 		if(Quests.HasInstance) Quests.Instance.SaveIfChanged();
-		MetaGame.Instance.Save();
 		ClearAll();
 		RemoveMatchUI();
 		StartCoroutine(ShowEndScreens());
@@ -215,7 +214,6 @@ public class Match : SingletonBehaviour<Match>
 		isPlaying = false;
 		MetaGame.Instance.IsCompletedTutorial = true;
 		MetaGame.Instance.IsFirstPlayDone = true;
-		MetaGame.Instance.Save();
 		UIManager.Instance.InstantiateMultiStepMessage(Translator.TranslatorMultistepKeys.TutorialFirstPlay, null, () => {
 			ScreenTransitions.Instance.FadeIn(ScreenTransitions.ScreenTransitionType.fade, () => {
 				ClearAll();
