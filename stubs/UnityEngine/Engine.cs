@@ -14,6 +14,8 @@ namespace UnityEngine
 		public static bool QuitRequested { get; internal set; }
 		/// <summary>Called with the build index when the game loads a level (additive or not); the host builds it.</summary>
 		public static Action<int> SceneBuilder;
+		/// <summary>Called with each blank placeholder component Instantiate adds, before it wakes; the host adds what the prefabs hold beside it.</summary>
+		public static Action<Component> PlaceholderAdded;
 		public static string[] SceneNames = { "Loading", "Main" };
 		public static string ResourcesRoot = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources");
 
@@ -470,7 +472,10 @@ namespace UnityEngine
 			g.tr.SetParent(parent.tr, false);
 			Component comp = t == typeof(GameObject) ? null : typeof(Transform).IsAssignableFrom(t) ? g.tr : AddComponent(g, t, false);
 			if (comp != null && !(comp is Transform))
+			{
 				foreach (var pc in g.comps.ToArray()) if (!(pc is Transform)) FillComponent(pc, chain);
+				PlaceholderAdded?.Invoke(comp);
+			}
 			g.self = true;
 			if (g.Live) Activate(g);
 			return t == typeof(GameObject) ? g : (object)comp;

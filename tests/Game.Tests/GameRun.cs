@@ -101,10 +101,12 @@ public static class GameRun
 		Assert.True(RunUntil(() => { System.Threading.Thread.Sleep(2); return monitor.IsConnected && monitor.IsLastServerTimeAvailable; }, 30), "no server time");
 	}
 
-	/// <summary>A tap on a button that the screen holds in a serialized field.</summary>
+	/// <summary>A tap on a button that the screen holds in a serialized field; a finger reaches only an active, interactable one.</summary>
 	public static void Click(object screen, string buttonField)
 	{
-		Field<Button>(screen, buttonField).onClick.Invoke();
+		Button button = Field<Button>(screen, buttonField);
+		Assert.True(button != null && button.gameObject.activeInHierarchy && button.enabled && button.interactable, buttonField + " cannot be tapped");
+		button.onClick.Invoke();
 		Engine.Step();
 	}
 

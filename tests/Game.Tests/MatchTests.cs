@@ -84,7 +84,7 @@ public class MatchTests
 		{
 			Assert.True(GameRun.RunUntil(() => {
 				foreach (DefaultPopup popup in UnityEngine.Object.FindObjectsOfType<DefaultPopup>())
-					if (popup.buttonContinue.gameObject.activeSelf) popup.buttonContinue.onClick.Invoke();
+					if (popup.buttonContinue.gameObject.activeSelf) GameRun.Click(popup, "buttonContinue");
 				return M.isPlaying && !M.player.IsLiveLost;
 			}, 10));
 			int lives = M.player.livesLeft;
@@ -116,6 +116,8 @@ public class MatchTests
 		Assert.False(SingletonBehaviour<Match>.HasInstance);
 		GameRun.Click(cards.Single(c => c.stageName == "dojo"), "fullAreaButton");
 		GameRun.Run(1);
+		Assert.Equal("locked", GameRun.Field<string>(cards.Single(c => c.stageName == "forest").animator, "state"));
+		Assert.Equal("selected", GameRun.Field<string>(cards.Single(c => c.stageName == "dojo").animator, "state"));
 		GameRun.Click(StagesUI.Instance, "continueButton");
 		Assert.True(GameRun.RunUntil(() => GameStartUI.HasInstance, 5));
 		Assert.NotNull(GameRun.Find<CharacterSelectUI>());
@@ -148,6 +150,7 @@ public class MatchTests
 		Assert.True(stats.coins > 0);
 		Assert.Equal(cashBefore + stats.coins + bonus, MetaGame.Instance.cash);
 		Assert.Equal(MetaGame.Instance.cash.ToString(), end.totalCoinsText.text);
+		Assert.True(end.phase2Root.activeInHierarchy && !end.phase1Root.activeSelf, "phase 2 is not showing");
 		Assert.Equal(3, MetaGame.Instance.GetMaxRepelledWavesForStage("dojo"));
 		Assert.Contains("3", end.highestWaveText.text);
 		Assert.Equal(1, MetaGame.Instance.numGamesCompleted);

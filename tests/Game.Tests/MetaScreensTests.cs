@@ -76,6 +76,7 @@ public class MetaScreensTests
 		GameRun.Launch();
 		Meta.IsTutorialShrineCoinsDone = true;
 		Meta.cash = 100000;
+		GameRun.Boot();
 		var seen = new HashSet<string>();
 		for (int i = 0; i < 60 && seen.Count < 4; i++)
 		{
@@ -95,7 +96,6 @@ public class MetaScreensTests
 		Meta.cash = Meta.shrineDonationCost - 1;
 		var poor = Open<ShrineUI>("shrineButton");
 		Assert.False(GameRun.Field<Button>(poor, "donateButton").interactable);
-		GameRun.Click(poor, "donateButton");
 		Assert.Empty(Rewards(poor));
 		Assert.Equal(Meta.shrineDonationCost - 1, Meta.cash);
 		GameRun.AssertNoErrors();
@@ -109,6 +109,8 @@ public class MetaScreensTests
 		Meta.IsTutorialShrineCoinsDone = true;
 		Meta.IsShowShrineTutorial = true;
 		Meta.cash = Meta.shrineDonationCost;
+		GameRun.Boot();
+		GameRun.Click(GameRun.Find<DefaultPopup>(), "buttonContinue");
 		var shrine = Open<ShrineUI>("shrineButton");
 		GameRun.Click(shrine, "donateButton");
 		Assert.NotNull(Rewards(shrine).Single().GetComponent<RewardCoinsUI>());

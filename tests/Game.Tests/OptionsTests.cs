@@ -109,6 +109,23 @@ public class OptionsTests
 	}
 
 	[Fact]
+	public void AfterASignOutTheMainMenuButtonSignsInWithAClickSound()
+	{
+		Launch();
+		Assert.Null(GameRun.Find<DedicatedGoogleSignInButton>());
+		GameRun.Click(OpenOptions(), "gpgsButton");
+		GameRun.Boot();
+		Assert.False(Social.localUser.authenticated);
+		var button = GameRun.Find<DedicatedGoogleSignInButton>();
+		GameRun.Click(button, "gpgsButton");
+		Assert.Contains(UnityEngine.Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying && s.clip.name == "sfxButtonClick");
+		Assert.True(GameRun.RunUntil(() => button == null, 2));
+		Assert.True(Social.localUser.authenticated);
+		Assert.Equal(1f, Time.timeScale);
+		GameRun.AssertNoErrors();
+	}
+
+	[Fact]
 	public void PickedLanguageChangesTheTextsAndIsKeptOnTheNextLaunch()
 	{
 		Launch();
@@ -364,5 +381,18 @@ public class OptionsTests
 		Assert.True(MainMenuUI.HasInstance);
 		Assert.True(MetaGame.Instance.IsUpgradesTutorialDone);
 		GameRun.AssertNoErrors();
+	}
+
+	[Fact]
+	public void ExceptionsShowInTheOverlayUntilItsCloseButton()
+	{
+		Launch();
+		var handler = GameRun.Find<ExceptionHandler>();
+		Debug.LogException(new InvalidOperationException("overlay test"));
+		Assert.Contains("overlay test", handler.exceptions);
+		Assert.True(GameRun.Field<bool>(handler, "showExceptions"));
+		int font = (int)(Screen.height * 0.03f);
+		Tap(Screen.width / 2, Screen.height - font * 2);
+		Assert.False(GameRun.Field<bool>(handler, "showExceptions"));
 	}
 }
