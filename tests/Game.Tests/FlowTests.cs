@@ -113,6 +113,9 @@ public class FlowTests
 		GameRun.Click(LoseAllLives(), "gameEndButton");
 		Assert.True(GameRun.RunUntil(() => GameEndStatsUI.HasInstance && !Match.HasInstance, 3));
 		Assert.Equal(1, MetaGame.Instance.numGamesCompleted);
+		GameRun.Run(5);
+		GameRun.Click(GameEndStatsUI.Instance, "continueButton");
+		Assert.True(GameRun.RunUntil(() => Match.HasInstance && !GameEndStatsUI.HasInstance, 3), "play again started no match");
 		GameRun.AssertNoErrors();
 	}
 
