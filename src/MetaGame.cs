@@ -79,7 +79,7 @@ public class MetaGame {
 		string saved = PlayerPrefs.GetString(saveKey, string.Empty);
 		if(saved != string.Empty) {
 			try {
-				data = JsonMapper.ToObject<MetaGameData>(encryption.Decrypt(saved)) ?? new MetaGameData();
+				data = JsonMapper.ToObject<MetaGameData>(encryption.Decrypt(saved)) ?? throw new Exception("it holds no data");
 			} catch(Exception e) {
 				Debug.LogError("MetaGame: cannot load the save: " + e.Message);
 				data = new MetaGameData();
@@ -88,8 +88,12 @@ public class MetaGame {
 		antiCheating.UpdateStoredHash();
 	}
 
+	/// <summary>
+	/// Guarded values are checked first, so a change made behind the guard is caught, not written.
+	/// </summary>
 	public void Save() {
 		if(avoidSaving || encryption == null) return;
+		antiCheating.CheckCheating("save", false);
 		PlayerPrefs.SetString(saveKey, encryption.Encrypt(JsonMapper.ToJson(data)));
 		PlayerPrefs.Save();
 	}

@@ -59,6 +59,23 @@ public class SaveTests
 	}
 
 	[Fact]
+	public void CashChangedBehindTheGuardIsNotWrittenByTheNextSave()
+	{
+		GameRun.Launch();
+		var meta = MetaGame.Instance;
+		meta.cash = 100;
+		object data = typeof(MetaGame).GetField("data", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(meta);
+		data.GetType().GetField("cash").SetValue(data, 100000);
+		try
+		{
+			Assert.ThrowsAny<Exception>(() => meta.LatestSelectedStage = "dojo");
+			GameRun.Boot();
+			Assert.Equal(100, MetaGame.Instance.cash);
+		}
+		finally { ClearCatch(); }
+	}
+
+	[Fact]
 	public void TheGuardTakesItsOwnChangesAndReloadsAndAfterACatchRefusesEveryChange()
 	{
 		GameRun.Launch();
@@ -90,6 +107,13 @@ public class SaveTests
 		GameRun.Boot();
 		Assert.Equal(0, MetaGame.Instance.cash);
 		Assert.False(MetaGame.Instance.IsCompletedTutorial);
+		Assert.Contains(GameRun.Errors, e => e.StartsWith("MetaGame: cannot load the save"));
+
+		MetaGame.Instance.cash = 500;
+		string saved = PlayerPrefs.GetString(Scenes.SaveMetaGameKey);
+		PlayerPrefs.SetString(Scenes.SaveMetaGameKey, saved.Substring(0, saved.Length - 1));
+		GameRun.Boot();
+		Assert.Equal(0, MetaGame.Instance.cash);
 		Assert.Contains(GameRun.Errors, e => e.StartsWith("MetaGame: cannot load the save"));
 	}
 }
