@@ -11,7 +11,7 @@ public class Supersonic
 
 	public void start() {}
 	public void onPause() {}
-	public void onResume() {}
+	public void onResume() { Debug.Log("Supersonic: resume"); }
 
 	/// <summary>Raises init success, then availability true.</summary>
 	public void initRewardedVideo(string appKey, string userId)

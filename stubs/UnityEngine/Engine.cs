@@ -29,16 +29,20 @@ namespace UnityEngine
 		internal static Dictionary<string, Object> loaded = new Dictionary<string, Object>();
 		static Dictionary<string, List<(string method, float delay)>> animEvents = new Dictionary<string, List<(string, float)>>();
 		static List<(float at, GameObject go, string method)> pendingAnim = new List<(float, GameObject, string)>();
+		/// <summary>Answers of platform services, delivered on the next frame as the platform's would be.</summary>
+		internal static List<Action> nextFrame = new List<Action>();
 		static Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 		static Dictionary<string, Type> typesByName;
 
-		/// <summary>Runs one frame: Start, Update, Invoke, coroutines, animation events, LateUpdate, triggers, OnGUI, destroys.</summary>
+		/// <summary>Runs one frame: destroys asked for between frames, OnApplicationPause(false) and Start, platform callbacks, Update, Invoke, coroutines, animation events, LateUpdate, triggers, OnGUI, destroys.</summary>
 		public static void Step()
 		{
+			ProcessDestroys();
 			Time.Advance(FrameSeconds);
 			Input.BeginFrame();
 			var live = objects.Where(g => g.Live).ToArray();
-			foreach (var b in Behaviours(live)) if (!b.started) { b.started = true; Message(b, "Start"); }
+			foreach (var b in Behaviours(live)) if (!b.started) { b.started = true; Message(b, "OnApplicationPause", false); Message(b, "Start"); }
+			foreach (var a in nextFrame.ToArray()) { nextFrame.Remove(a); a(); }
 			foreach (var b in Behaviours(live)) if (b.started) Message(b, "Update");
 			RunInvokes();
 			RunCoroutines();
@@ -72,7 +76,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			foreach (var g in objects.ToArray()) if (g.tr.parent == null) DestroyNow(g);
-			objects.Clear(); invokes.Clear(); coroutines.Clear(); destroys.Clear(); loaded.Clear(); pendingAnim.Clear();
+			objects.Clear(); invokes.Clear(); coroutines.Clear(); destroys.Clear(); loaded.Clear(); pendingAnim.Clear(); nextFrame.Clear();
 			QuitRequested = false;
 			Time.Reset(); Input.Reset(); Physics2D.Reset(); Application.Reset(); Social.Reset(); PlayerPrefs.Reset();
 		}

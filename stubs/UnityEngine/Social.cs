@@ -28,7 +28,8 @@ namespace UnityEngine
 		class LocalUser : ILocalUser
 		{
 			public bool authenticated { get; set; }
-			public void Authenticate(Action<bool> callback) { authenticated = true; Debug.Log("Social: local user authenticated"); callback?.Invoke(true); }
+			/// <summary>The service answers on the next frame.</summary>
+			public void Authenticate(Action<bool> callback) => Engine.nextFrame.Add(() => { authenticated = true; Debug.Log("Social: local user authenticated"); callback?.Invoke(true); });
 		}
 		class Achievement : IAchievement
 		{

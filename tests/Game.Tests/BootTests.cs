@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -12,6 +13,9 @@ public class BootTests
 
 		GameRun.Launch();
 		Assert.True(MainMenuUI.HasInstance);
+		// Each behaviour hears the resume as it starts: the ads' and Facebook's, beside Start's own activation.
+		Assert.Contains("Supersonic: resume", GameRun.Logs);
+		Assert.Equal(2, GameRun.Logs.Count(l => l.StartsWith("DeepLinkCallback")));
 		Assert.False(SingletonBehaviour<Match>.HasInstance);
 		GameRun.AssertNoErrors();
 	}

@@ -16,6 +16,8 @@ using Xunit;
 public static class GameRun
 {
 	public static readonly List<string> Errors = new List<string>();
+	/// <summary>Every message the game logged since the latest launch.</summary>
+	public static readonly List<string> Logs = new List<string>();
 	static string saveFolder;
 	static int timeServerPort;
 
@@ -45,7 +47,9 @@ public static class GameRun
 		Engine.Reset();
 		ClearStatics();
 		Errors.Clear();
+		Logs.Clear();
 		Application.logMessageReceived += (text, stack, type) => {
+			Logs.Add(text);
 			if (type == LogType.Error || type == LogType.Exception) Errors.Add(text + "\n" + stack);
 		};
 		Scenes.Boot();

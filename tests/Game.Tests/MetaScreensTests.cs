@@ -209,6 +209,9 @@ public class MetaScreensTests
 		GameRun.Run(1);
 		Assert.Equal("trailDefault", Meta.GetCharacterItem("bigNinja", CustomizeItemCategory.swipe));
 		Assert.Equal("trailFire", Meta.GetCharacterItem("smallNinja", CustomizeItemCategory.swipe));
+		GameRun.Click(In<CharacterUI>(screen, "characterSelectContainer")[0], "fullAreaButton");
+		GameRun.Run(1);
+		Assert.Equal("selected", Pose(In<CustomizeItemUI>(screen, "itemSelectContainer").Single(i => i.itemName == "trailFire").animator));
 		Home(screen);
 		GameRun.AssertNoErrors();
 	}

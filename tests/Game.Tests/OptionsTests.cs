@@ -9,18 +9,7 @@ using T = Translator.TranslatorKeys;
 
 public class OptionsTests
 {
-	readonly List<string> logs = new List<string>();
-
 	static string Tr(T key, params string[] p) { return Translator.Instance.Translate(key, p); }
-
-	/// <summary>Boots a new install and starts recording what the game logs.</summary>
-	void Launch(bool tutorialDone = true)
-	{
-		GameRun.Launch(tutorialDone);
-		Listen();
-	}
-
-	void Listen() { Application.logMessageReceived += (t, s, ty) => logs.Add(t); }
 
 	static OptionsUI OpenOptions()
 	{
@@ -67,7 +56,7 @@ public class OptionsTests
 	public void OptionsTogglesSoundMusicNotificationsSignInAndReplaysTheTutorial()
 	{
 		Manager.Instance.SetNotificationsEnabled(true);
-		Launch();
+		GameRun.Launch();
 		var options = OpenOptions();
 		Assert.Equal(Tr(T.SoundOn), options.soundButtonText.text);
 		Assert.Equal(Tr(T.NotificationsOn), options.notificationsButtonText.text);
@@ -94,8 +83,8 @@ public class OptionsTests
 		Assert.Equal(Tr(T.SignedIn), options.gpgsButtonText.text);
 		GameRun.Click(options, "leaderboardsButton");
 		GameRun.Click(options, "achievementsButton");
-		Assert.Contains("Social.ShowLeaderboardUI", logs);
-		Assert.Contains("Social.ShowAchievementsUI", logs);
+		Assert.Contains("Social.ShowLeaderboardUI", GameRun.Logs);
+		Assert.Contains("Social.ShowAchievementsUI", GameRun.Logs);
 
 		GameRun.Click(options, "tutorialButton");
 		Assert.True(GameRun.RunUntil(() => SingletonBehaviour<Match>.HasInstance, 5));
@@ -111,7 +100,7 @@ public class OptionsTests
 	[Fact]
 	public void AfterASignOutTheMainMenuButtonSignsInWithAClickSound()
 	{
-		Launch();
+		GameRun.Launch();
 		Assert.Null(GameRun.Find<DedicatedGoogleSignInButton>());
 		GameRun.Click(OpenOptions(), "gpgsButton");
 		GameRun.Boot();
@@ -128,7 +117,7 @@ public class OptionsTests
 	[Fact]
 	public void PickedLanguageChangesTheTextsAndIsKeptOnTheNextLaunch()
 	{
-		Launch();
+		GameRun.Launch();
 		GameRun.Click(OpenOptions(), "languageButton");
 		Assert.True(GameRun.RunUntil(() => LanguagesUI.HasInstance && !OptionsUI.HasInstance, 2));
 		var items = UnityEngine.Object.FindObjectsOfType<LanguagesItemUI>();
@@ -216,7 +205,6 @@ public class OptionsTests
 		{
 			Environment.SetEnvironmentVariable("PING_URL", "http://127.0.0.1:9/");
 			GameRun.Boot();
-			Listen();
 		}
 		finally { Environment.SetEnvironmentVariable("PING_URL", ping); }
 		var options = OpenOptions();
@@ -231,7 +219,7 @@ public class OptionsTests
 			Assert.Equal(Tr(key), error.text);
 		}
 		Assert.Equal(0, MetaGame.Instance.cash);
-		Assert.DoesNotContain(logs, l => l.StartsWith("WWW"));
+		Assert.DoesNotContain(GameRun.Logs, l => l.StartsWith("WWW"));
 
 		form.GiveBribe();
 		Assert.Equal(400, MetaGame.Instance.cash);
@@ -246,7 +234,7 @@ public class OptionsTests
 	[Fact]
 	public void UnlockedBearsWavesAndCombosAreReportedToSocial()
 	{
-		Launch();
+		GameRun.Launch();
 		for (int i = 0; i < 3; i++) MetaGame.Instance.AddCharacterToken("teleportBear");
 		var stats = new MatchStats("dojo");
 		for (int i = 0; i < 15; i++) { stats.IncreaseWave(); stats.IncreaseCombo(); }
@@ -258,18 +246,20 @@ public class OptionsTests
 	[Fact]
 	public void AchievementsWaitForSignInAndAreNotReportedAgainOnALaterLaunch()
 	{
-		Launch();
+		GameRun.Launch();
 		GameManager.Instance.socialControl.AttemptSignout();
 		var stats = new MatchStats("dojo");
 		for (int i = 0; i < 10; i++) stats.IncreaseWave();
 		Assert.Equal(0, PlayerPrefs.GetInt("ach_done_CggI__PEnmYQAhAG"));
 		GameManager.Instance.socialControl.AttemptAuthenticate();
+		Engine.Step();
 		Assert.Empty(SocialAchievements());
 		stats.IncreaseWave();
 		Assert.Equal(new[] { "CggI__PEnmYQAhAG" }, SocialAchievements());
 
 		GameRun.Boot();
 		Assert.True(Social.localUser.authenticated);
+		Assert.Contains("Social.LoadAchievements callback", GameRun.Logs);
 		new MatchStats("dojo") { numWave = 10 }.IncreaseWave();
 		Assert.Empty(SocialAchievements());
 	}
@@ -280,7 +270,7 @@ public class OptionsTests
 		var scheduled = Manager.Instance.Scheduled;
 		scheduled.Clear();
 		Manager.Instance.SetNotificationsEnabled(true);
-		Launch();
+		GameRun.Launch();
 		GameRun.WaitForServerTime();
 		Quests.Instance.CheckGenerateNewQuests();
 		Cheat(6);
@@ -303,7 +293,7 @@ public class OptionsTests
 	{
 		var scheduled = Manager.Instance.Scheduled;
 		Manager.Instance.SetNotificationsEnabled(true);
-		Launch();
+		GameRun.Launch();
 		GameRun.WaitForServerTime();
 		Quests.Instance.CheckGenerateNewQuests();
 		Cheat(7);
@@ -321,7 +311,7 @@ public class OptionsTests
 	[Fact]
 	public void EnjoyingPromptAfterFiveGamesOpensTheStoreToRate()
 	{
-		Launch();
+		GameRun.Launch();
 		var meta = MetaGame.Instance;
 		meta.numGamesCompleted = 4;
 		Assert.False(meta.ShowEnjoyingTheGame());
@@ -334,7 +324,7 @@ public class OptionsTests
 		Assert.Equal(Tr(T.RateGameDescription), choice.descriptionText.text);
 		GameRun.Click(choice, "option1Button");
 		Assert.True(GameRun.RunUntil(() => MainMenuUI.HasInstance && !MultipleChoiceUI.HasInstance && !EnjoyingGameUI.HasInstance, 3));
-		Assert.Contains("Application.OpenURL: market://details?id=com.veldenia.GiantSword", logs);
+		Assert.Contains("Application.OpenURL: market://details?id=com.veldenia.GiantSword", GameRun.Logs);
 		Assert.True(meta.IsUserRatedTheGame);
 		meta.numGamesCompleted = 100;
 		Assert.False(meta.ShowEnjoyingTheGame());
@@ -344,7 +334,7 @@ public class OptionsTests
 	[Fact]
 	public void NotEnjoyingLeadsToAFeedbackMailAndTheNextPromptTenGamesLater()
 	{
-		Launch();
+		GameRun.Launch();
 		var meta = MetaGame.Instance;
 		meta.numGamesCompleted = 5;
 		var choice = Prompt();
@@ -352,7 +342,7 @@ public class OptionsTests
 		GameRun.Run(1);
 		Assert.Equal(Tr(T.SendFeedbackDescription), choice.descriptionText.text);
 		GameRun.Click(choice, "option1Button");
-		string mail = Assert.Single(logs, l => l.StartsWith("Application.OpenURL: mailto:"));
+		string mail = Assert.Single(GameRun.Logs, l => l.StartsWith("Application.OpenURL: mailto:"));
 		Assert.Contains("version%3A%20" + GameManager.Instance.info.Version, mail);
 		Assert.Contains(GameManager.Instance.info.UserID, mail);
 		Assert.DoesNotContain("+", mail);
@@ -367,7 +357,7 @@ public class OptionsTests
 	[Fact]
 	public void CheatMenuAddsCoinsUnlocksEveryBearAndSkipsTheTutorials()
 	{
-		Launch(tutorialDone: false);
+		GameRun.Launch(tutorialDone: false);
 		Assert.True(SingletonBehaviour<Match>.Instance.IsTutorial);
 		Cheat(1);
 		Assert.Equal(100000, MetaGame.Instance.cash);
@@ -386,7 +376,7 @@ public class OptionsTests
 	[Fact]
 	public void ExceptionsShowInTheOverlayUntilItsCloseButton()
 	{
-		Launch();
+		GameRun.Launch();
 		var handler = GameRun.Find<ExceptionHandler>();
 		Debug.LogException(new InvalidOperationException("overlay test"));
 		Assert.Contains("overlay test", handler.exceptions);
