@@ -173,7 +173,7 @@ public class AdsManager : SingletonBehaviour<AdsManager>
 		{
 			if (this.OnAdFail != null)
 			{
-				this.OnAdFail(CurrentProviderName, CurrentScreenLocation);
+				this.OnAdFail(CurrentProviderName, screenLocation);
 			}
 			
 			Debug.LogWarning("Video Not Available (supersonic). ScreenLocation: " + screenLocation);

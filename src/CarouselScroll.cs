@@ -37,9 +37,9 @@ public class CarouselScroll : MonoBehaviour, IBeginDragHandler, IEndDragHandler,
 
     public void CenterCarouselOnItem(int num, bool instantMove = false)
     {
-        // Item n maps to n/(numItems-1); with 5 items, item 2 gives 0.5. numItems is set in
-        // Update, so this needs at least one Update after the children exist.
-        desiredPos = (float)num / (float)(numItems - 1);
+        // Item n maps to n/(numItems-1); with 5 items, item 2 gives 0.5, and a single item sits at
+        // 0. numItems is set in Update, so this needs at least one Update after the children exist.
+        desiredPos = numItems > 1 ? (float)num / (float)(numItems - 1) : 0f;
         if (instantMove)
         {
             scrollRect.horizontalNormalizedPosition = desiredPos;

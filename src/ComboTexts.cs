@@ -183,8 +183,8 @@ public class ComboTexts : SingletonBehaviour<ComboTexts>
 	}
 
 	/// <summary>
-	/// Each tracked text is destroyed after 0.5 s and the list is replaced, so no later call
-	/// touches these objects.
+	/// Each tracked text is destroyed once its delayed 0.5 s move is over and the list is replaced,
+	/// so no later call touches these objects.
 	/// </summary>
 	public void MoveAllComboTextsTo( Vector3 position, float delay = 0 )
 	{
@@ -197,7 +197,7 @@ public class ComboTexts : SingletonBehaviour<ComboTexts>
 			iTween.FadeTo( comboText, iTween.Hash( "amount", 0f, "delay", delay, "time", 0.5f ) );
 
 			// Destroy
-			UnityEngine.Object.Destroy( comboText, 0.5f );
+			UnityEngine.Object.Destroy( comboText, delay + 0.5f );
 		}
 
 		// Created new list. Fire and forget

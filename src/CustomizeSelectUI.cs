@@ -55,8 +55,8 @@ public class CustomizeSelectUI : MonoBehaviour
         SingletonBehaviour<UIManager>.Instance.InstantiateAsChildOf(
             "Prefabs/UI/ItemSelectPaddingUI", itemsContainer.transform);
 
-        // Handlers are added on every AddItems call and never removed, so repeated rebuilds
-        // subscribe them again.
+        // Handlers are added on every AddItems call and removed in RemoveItems, so a rebuild
+        // subscribes them once.
         carouselScroll.OnHighlightChanged += OnHighlightChanged;
         carouselScroll.OnSelectionChanged += OnSelectionChanged;
 
@@ -75,6 +75,8 @@ public class CustomizeSelectUI : MonoBehaviour
         }
         allCustomizeItemsUI.Clear();
 
+        carouselScroll.OnHighlightChanged -= OnHighlightChanged;
+        carouselScroll.OnSelectionChanged -= OnSelectionChanged;
         carouselScroll.Reset();
     }
 

@@ -299,6 +299,11 @@ public class GameEndStatsUI : SingletonBehaviour<GameEndStatsUI> {
 			}
 			yield return null;
 		}
+		// The loop stops once t passes 1, so the end value is set here.
+		foreach(CanvasRenderer renderer in renderers2) {
+			if(renderer)
+				renderer.SetAlpha(1f);
+		}
 	}
 	
 	protected override void OnDestroy() {

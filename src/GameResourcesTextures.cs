@@ -52,9 +52,10 @@ public class GameResourcesTextures : MonoBehaviour {
 
 	private void Awake() {
 		foreach(var _sprite in this.sprites){
-			// A duplicate name is logged, and Add then throws for the same key.
+			// A duplicate name is logged and skipped; the first sprite of that name stays.
 			if(namesToSprites.ContainsKey(_sprite.name)){
 				Debug.LogError("Conflicting sprite names: " + _sprite.name);
+				continue;
 			}
 			namesToSprites.Add(_sprite.name,_sprite);
 		}

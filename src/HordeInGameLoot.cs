@@ -21,7 +21,8 @@ public class HordeInGameLoot {
             throw new Exception("possibleLoot length is 0");
         }
         foreach( string _type in inGameLoot.possibleLoot ){
-            if( !ConfigData.Instance.data.hordeLootTypes.ContainsKey(_type) ){
+            // "null" or empty means no loot this time, as in CreateLoot.
+            if( _type != "null" && _type != string.Empty && !ConfigData.Instance.data.hordeLootTypes.ContainsKey(_type) ){
                 throw new Exception("possibleLoot contains unknown loot type '"+_type+"'");
             }
         }

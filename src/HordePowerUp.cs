@@ -20,7 +20,8 @@ public class HordePowerUp{
             throw new Exception("possiblePowerUps length is 0");
         }
         foreach( string type in hordePowerUp.possiblePowerUps ){
-            if( !Translator.Instance.HasDictionaryElement(Translator.TranslatorDictionaryKeys.PowerUpName,type) ){
+            // An empty entry means no power-up this time, as in Create.
+            if( !string.IsNullOrEmpty(type) && !Translator.Instance.HasDictionaryElement(Translator.TranslatorDictionaryKeys.PowerUpName,type) ){
                 throw new Exception(" unknown powerup '"+type+"'");
             }
         }

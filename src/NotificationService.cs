@@ -136,13 +136,13 @@ public class NotificationService : MonoBehaviour
 		}
 
 		if (playerOption == "yes") {
-			callback(ConfirmationPopup.Choice.Yes);
-			// The manager is initialized at most once per service instance.
-			if (initialized) {
-				yield break;
+			// The manager is initialized at most once per service instance, before the callback
+			// schedules anything.
+			if (!initialized) {
+				Manager.Instance.Initialize(false, 0, true);
+				initialized = true;
 			}
-			Manager.Instance.Initialize(false, 0, true);
-			initialized = true;
+			callback(ConfirmationPopup.Choice.Yes);
 			yield break;
 		}
 
@@ -156,9 +156,9 @@ public class NotificationService : MonoBehaviour
 			switch (choice) {
 				case ConfirmationPopup.Choice.Yes:
 					PlayerPrefs.SetString("NotificationsAllowed", "yes");
-					callback(ConfirmationPopup.Choice.Yes);
 					Manager.Instance.Initialize(false, 0, true);
 					initialized = true;
+					callback(ConfirmationPopup.Choice.Yes);
 					break;
 				case ConfirmationPopup.Choice.No:
 					PlayerPrefs.SetString("NotificationsAllowed", "no");

@@ -61,11 +61,12 @@ public class PathRecorder : MonoBehaviour
 
 		if (!isRecording) return;
 
-		// Pausing ends the stroke without turning it into commands; the rest of this frame still
-		// runs.
+		// Pausing ends the stroke without turning it into commands; nothing more is recorded this
+		// frame.
 		if (SingletonBehaviour<Match>.HasInstance && SingletonBehaviour<Match>.Instance.pause)
 		{
 			StopRecording(false);
+			return;
 		}
 
 		var cursorPosition = Camera.main.ScreenToWorldPoint (Input.mousePosition);

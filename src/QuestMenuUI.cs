@@ -71,12 +71,12 @@ public class QuestMenuUI : SingletonBehaviour<QuestMenuUI>
         while (true)
         {
             TimeSpan dif                        = SingletonBehaviour<Quests>.Instance.metagameData.currentQuestsResetTime - System.DateTime.Now;
-            // Once the reset time passes, dashes are shown instead of a negative time. Hours
-            // excludes whole days, so a gap over 24 hours shows a wrong count.
+            // Once the reset time passes, dashes are shown instead of a negative time. Whole days
+            // count into the hours, so a gap over 24 hours shows e.g. 30:00:00.
             if (dif.Ticks <= 0)
                 noQuestsCountdown.text          = "---";
             else
-                noQuestsCountdown.text          = dif.Hours + ":" + dif.Minutes.ToString("00") + ":" + dif.Seconds.ToString("00");
+                noQuestsCountdown.text          = (int)dif.TotalHours + ":" + dif.Minutes.ToString("00") + ":" + dif.Seconds.ToString("00");
             yield return null;
         }
     }

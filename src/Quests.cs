@@ -715,12 +715,12 @@ public class Quests : SingletonBehaviour<Quests> {
         }
 
         QuestBase questBase = QuestFactory.Create(quest);
-        questBase.data.config = quest;
 
         if (questBase == null) {
             Debug.LogError(msg + ": cant create quest??!");
             return;
         }
+        questBase.data.config = quest;
 
         try {
             // validate quest specific stuff

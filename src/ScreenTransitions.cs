@@ -53,8 +53,13 @@ public class ScreenTransitions : SingletonBehaviour<ScreenTransitions>
 
 	IEnumerator FadeCoroutine(ScreenTransitionType type, bool fadeIn, System.Action callback, float seconds) {
 		System.Action<float> effectUpdateCallback = null;
-		// The material is swapped before the busy check, so a rejected call still replaces the
-		// material of a running transition.
+		// A second request is dropped and its callback is never called; the running transition
+		// keeps its material.
+		if(isFading) {
+			Debug.LogError("FadeCoroutine: a fading is already in progress");
+			yield break;
+		}
+
 		switch(type) {
 			case ScreenTransitionType.fade:
 				effectUpdateCallback = FadeCallback;
@@ -64,12 +69,6 @@ public class ScreenTransitions : SingletonBehaviour<ScreenTransitions>
 				effectUpdateCallback = DisolveCallback;
 				fullScreenFade.material = cutoutMaterial;
 				break;
-		}
-
-		// A second request is dropped and its callback is never called.
-		if(isFading) {
-			Debug.LogError("FadeCoroutine: a fading is already in progress");
-			yield break;
 		}
 
 		isFading = true;

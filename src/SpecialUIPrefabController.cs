@@ -12,11 +12,11 @@ public class SpecialUIPrefabController : MonoBehaviour {
 	}
 
 	void OnDestroy() {
-		// Unsubscribing is skipped when Match is gone, assuming its events went with it.
+		// The static events outlive the Match; the player's event went with it when it is gone.
+		HordeManager.OnHordeDestroyedOrHordeTimeCompleted -= DestroyThisObject;
+		Match.OnMatchClearAll -= DestroyThisObject;
 		if(SingletonBehaviour<Match>.HasInstance) {
-			HordeManager.OnHordeDestroyedOrHordeTimeCompleted -= DestroyThisObject;
 			SingletonBehaviour<Match>.Instance.player.OnLiveLost -= DestroyThisObject;
-			Match.OnMatchClearAll -= DestroyThisObject;
 		}
 	}
 

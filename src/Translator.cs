@@ -323,6 +323,8 @@ public class Translator
                             _instance.language = Language.korean;
                             break;
                         case SystemLanguage.Chinese:
+                        case SystemLanguage.ChineseSimplified:
+                        case SystemLanguage.ChineseTraditional:
                             _instance.language = Language.chinese;
                             break;
                         default:

@@ -78,7 +78,7 @@ namespace UnityEngine
 			foreach (var g in objects.ToArray()) if (g.tr.parent == null) DestroyNow(g);
 			objects.Clear(); invokes.Clear(); coroutines.Clear(); destroys.Clear(); loaded.Clear(); pendingAnim.Clear(); nextFrame.Clear();
 			QuitRequested = false;
-			Time.Reset(); Input.Reset(); Physics2D.Reset(); Application.Reset(); Social.Reset(); PlayerPrefs.Reset();
+			Time.Reset(); Input.Reset(); Physics2D.Reset(); Application.Reset(); Social.Reset(); PlayerPrefs.Reset(); UTNotifications.Manager.Relaunch();
 		}
 
 		/// <summary>Resources.Load&lt;GameObject&gt;(resourcesPath) yields a prefab named after the path's last part, built by setup.</summary>

@@ -107,7 +107,7 @@ namespace UnityEngine
 	}
 
 	public enum RuntimePlatform { IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
-	public enum SystemLanguage { Chinese, English, French, German, Italian, Japanese, Korean, Portuguese, Russian, Spanish }
+	public enum SystemLanguage { Chinese, ChineseSimplified, ChineseTraditional, English, French, German, Italian, Japanese, Korean, Portuguese, Russian, Spanish }
 	public enum ThreadPriority { Normal = 2, High = 4 }
 
 	public static class Application

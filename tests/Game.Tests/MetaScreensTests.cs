@@ -212,6 +212,11 @@ public class MetaScreensTests
 		GameRun.Click(In<CharacterUI>(screen, "characterSelectContainer")[0], "fullAreaButton");
 		GameRun.Run(1);
 		Assert.Equal("selected", Pose(In<CustomizeItemUI>(screen, "itemSelectContainer").Single(i => i.itemName == "trailFire").animator));
+		// The item carousel was rebuilt twice; a choice is still reported once.
+		int changes = 0;
+		GameRun.Field<CustomizeSelectUI>(screen, "customizeSelectUI").OnItemChanged += _ => changes++;
+		GameRun.Click(In<CustomizeItemUI>(screen, "itemSelectContainer").Single(i => i.itemName == "trailDefault"), "fullAreaButton");
+		Assert.Equal(1, changes);
 		Home(screen);
 		GameRun.AssertNoErrors();
 	}
