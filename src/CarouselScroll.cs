@@ -18,7 +18,7 @@ public class CarouselScroll : MonoBehaviour, IBeginDragHandler, IEndDragHandler,
     private int numItems = 0;
     private float desiredPos = 0;
     private int latestHighlightedItem = -1;
-    private int selectedItemBeforeBeginDrag = -1;
+    private int selectedItem = -1;
     private bool isDragging = false;
     private bool justReseted = false;
 
@@ -28,10 +28,10 @@ public class CarouselScroll : MonoBehaviour, IBeginDragHandler, IEndDragHandler,
 
         // Fires only on a real change, passing (new, previous). The previous index is -1 before
         // the first selection or after Reset.
-        if (item != selectedItemBeforeBeginDrag)
+        if (item != selectedItem)
         {
-            if (OnSelectionChanged != null) OnSelectionChanged.Invoke(item, selectedItemBeforeBeginDrag);
-            selectedItemBeforeBeginDrag = item;
+            if (OnSelectionChanged != null) OnSelectionChanged.Invoke(item, selectedItem);
+            selectedItem = item;
         }
     }
 
@@ -49,7 +49,7 @@ public class CarouselScroll : MonoBehaviour, IBeginDragHandler, IEndDragHandler,
     public void Reset()
     {
         latestHighlightedItem = -1;
-        selectedItemBeforeBeginDrag = -1;
+        selectedItem = -1;
         desiredPos = 0;
         isDragging = false;
         // Makes the next Update skip its work.

@@ -55,10 +55,10 @@ public class CustomizeItemUI : MonoBehaviour
                 this.animator.Play("locked");
             }
 
-            CustomizeItemData du = ConfigData.Instance.GetItemData(itemName);
+            CustomizeItemData itemData = ConfigData.Instance.GetItemData(itemName);
 
             int currentUnlockTokens = MetaGame.Instance.GetItemTokens(itemName);
-            int neededUnlockTokens = du.numTokensToUnlock;
+            int neededUnlockTokens = itemData.numTokensToUnlock;
             // Shows progress as current against needed tokens, e.g. 3 of 10.
             requiredTokensText.text = Translator.Instance.Translate(Translator.TranslatorKeys.CharacterUIRequiredTokens,
                 currentUnlockTokens.ToString(), neededUnlockTokens.ToString());

@@ -62,14 +62,14 @@ public class GameManager : SingletonBehaviour<GameManager> {
 
 	/// <summary>
 	/// Order matters: config must load before MetaGame, components and preloading read it, and the
-	/// loader is destroyed only after Load2 finishes.
+	/// loader is destroyed only after WaitForSocialSignIn finishes.
 	/// </summary>
 	private IEnumerator Initialize(){
 		LoadingController loaderObject = FindObjectOfType<LoadingController>();
 		// A loading screen already in the scene is reused; otherwise one is created from
 		// Resources.
 		if( loaderObject == null ){
-			var go = (GameObject)(Instantiate( Resources.Load<GameObject>( "Prefabs/UI/LoadingController" ) ));
+			var go = Instantiate( Resources.Load<GameObject>( "Prefabs/UI/LoadingController" ) );
 			loaderObject = go.GetComponent<LoadingController>();
 		}
 		loaderObject.SetText( "Loading config...");
@@ -93,10 +93,10 @@ public class GameManager : SingletonBehaviour<GameManager> {
 		// Camera values come from config, so this must follow ConfigPreloader.
 		Camera.main.orthographicSize = ConfigData.Instance.data.cameraOrthographicSize;
 		Camera.main.transform.position = ConfigData.Instance.data.cameraPosition;
-		yield return StartCoroutine(loaderObject.Load2( social ));
+		yield return StartCoroutine(loaderObject.WaitForSocialSignIn( social ));
 		Destroy( loaderObject.gameObject );
 
-		GameObject resMon = (GameObject)(Instantiate( resourceMonitorPrefab ));
+		GameObject resMon = Instantiate( resourceMonitorPrefab );
 		resMon.transform.SetParent( SingletonBehaviour<UIManager>.Instance.highPriorityPopups.transform, false );
 		GameObject replayKitObj = GameResources.Instance.CreateInstance(GameResourceName.replayKitPrefab);
 		replayKit = replayKitObj.AddComponent<ReplayKitMediator>();

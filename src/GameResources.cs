@@ -202,9 +202,9 @@ public class GameResources : SingletonBehaviour<GameResources> {
 		return prefabStrings.ContainsKey( name );
 	}
 
-	public GameObject InstantiateFromTexture(string _type) {
+	public GameObject InstantiateFromTexture(string _textureName) {
 		GameObject inst = new GameObject();
-		textures.ChangeSprite(inst,_type);
+		textures.ChangeSprite(inst,_textureName);
 		return inst;
 	}
 

@@ -39,7 +39,7 @@ public class LoadingController : MonoBehaviour {
     /// Waits each frame until social sign-in is no longer in progress; if it never finishes this
     /// never ends.
     /// </summary>
-    public IEnumerator Load2(SignInToSocialOnBoot social) {
+    public IEnumerator WaitForSocialSignIn(SignInToSocialOnBoot social) {
 
         // The loading screen is only shown if the game was started from the debugger, the location where sign in to
         // social is called on the first boot.

@@ -94,13 +94,13 @@ public class Movement : MonoBehaviour
 				this.movementVector = new Vector3(Mathf.Cos((_angle + _extraAngle) * Mathf.Deg2Rad), Mathf.Sin((_angle + _extraAngle) * Mathf.Deg2Rad), 0);
 				break;
 			case "toPlayer":
-				var _angle2 = Mathf.Atan2(this.player.transform.position.y - this.gameObject.transform.position.y, this.player.transform.position.x - this.gameObject.transform.position.x) * Mathf.Rad2Deg;
-				this.movementVector = new Vector3(Mathf.Cos((_angle2 + _extraAngle) * Mathf.Deg2Rad), Mathf.Sin((_angle2 + _extraAngle) * Mathf.Deg2Rad), 0);
+				var _angleToPlayer = Mathf.Atan2(this.player.transform.position.y - this.gameObject.transform.position.y, this.player.transform.position.x - this.gameObject.transform.position.x) * Mathf.Rad2Deg;
+				this.movementVector = new Vector3(Mathf.Cos((_angleToPlayer + _extraAngle) * Mathf.Deg2Rad), Mathf.Sin((_angleToPlayer + _extraAngle) * Mathf.Deg2Rad), 0);
 				break;
 			case "awayFromPlayer":
-				var _angle3 = Mathf.Atan2(this.player.transform.position.y - this.gameObject.transform.position.y, this.player.transform.position.x - this.gameObject.transform.position.x) * Mathf.Rad2Deg;
-				_angle3 += 180f;
-				this.movementVector = new Vector3(Mathf.Cos((_angle3 + _extraAngle) * Mathf.Deg2Rad), Mathf.Sin((_angle3 + _extraAngle) * Mathf.Deg2Rad), 0);
+				var _angleAwayFromPlayer = Mathf.Atan2(this.player.transform.position.y - this.gameObject.transform.position.y, this.player.transform.position.x - this.gameObject.transform.position.x) * Mathf.Rad2Deg;
+				_angleAwayFromPlayer += 180f;
+				this.movementVector = new Vector3(Mathf.Cos((_angleAwayFromPlayer + _extraAngle) * Mathf.Deg2Rad), Mathf.Sin((_angleAwayFromPlayer + _extraAngle) * Mathf.Deg2Rad), 0);
 				break;
 			// keepMoving, randomTeleportation and stop leave movementVector as the previous step
 			// set it.

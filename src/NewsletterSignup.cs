@@ -57,13 +57,13 @@ public class NewsletterSignup : MonoBehaviour
         var emailReq = new EmailRequest();
         emailReq.email = emailAddr;
 
-        var source = LitJson.JsonMapper.ToJson(emailReq);
+        var json = LitJson.JsonMapper.ToJson(emailReq);
 
-        Debug.Log("Sending email " + source);
+        Debug.Log("Sending email " + json);
 
         Dictionary<string, string> headers = new Dictionary<string, string>();
         headers["CONTENT-TYPE"] = "application/json";
 
-        WWW www = new WWW("http://kvs.studio.example/kvs/newsletter", Encoding.UTF8.GetBytes(source), headers);
+        new WWW("http://kvs.studio.example/kvs/newsletter", Encoding.UTF8.GetBytes(json), headers);
     }
 }

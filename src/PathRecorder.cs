@@ -127,11 +127,11 @@ public class PathRecorder : MonoBehaviour
 
 				pathTrail.PathTraveled(rawPositions.Count);
 
-				Vector3 angle = cursorPosition - rawPositions[rawPositions.Count - 2];
+				Vector3 direction = cursorPosition - rawPositions[rawPositions.Count - 2];
 
 				// Direction of the last segment plus 90 degrees; the arms are set 30 degrees
 				// either side of it.
-				float desiredAngleLeft = Mathf.Atan2 (angle.y, angle.x) * Mathf.Rad2Deg + 90;
+				float desiredAngleLeft = Mathf.Atan2 (direction.y, direction.x) * Mathf.Rad2Deg + 90;
 
 				playerCursor.leftArmPivot.transform.rotation = Quaternion.Euler (0, 0, desiredAngleLeft - 30);
 				playerCursor.rightArmPivot.transform.rotation = Quaternion.Euler (0, 0, desiredAngleLeft + 30);

@@ -53,15 +53,15 @@ public class QuestRewardUI : SingletonBehaviour<QuestRewardUI>
         // Null entries in the token lists are skipped and get no box.
         for (int i = 0; i < rewards.characterTokens.Count; i++)
         {
-            string position                 = rewards.characterTokens[i];
-            if (position == null)
+            string characterName            = rewards.characterTokens[i];
+            if (characterName == null)
                 continue;
 
             numUnopenedRewards++;
             QuestRewardItemUI item          = SingletonBehaviour<UIManager>.Instance.InstantiateAsChildOf("Prefabs/UI/QuestRewardItemUI", itemsContainer.transform).GetComponent<QuestRewardItemUI>();
             item.Init(OpenReward);
             RewardCharacterTokenUI ctReward = SingletonBehaviour<UIManager>.Instance.InstantiateAsChildOf("Prefabs/UI/RewardCharacterTokenUI", item.rewardsContainer.transform).GetComponent<RewardCharacterTokenUI>();
-            ctReward.Init(position);
+            ctReward.Init(characterName);
         }
 
         for (int i = 0; i < rewards.itemTokens.Count; i++)

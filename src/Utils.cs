@@ -16,9 +16,9 @@ public static class Utils
 		UTF8Encoding encoding = new UTF8Encoding();
 		byte[] keyBytes = encoding.GetBytes(key);
 		byte[] messageBytes = encoding.GetBytes(message);
-		HMACMD5 hmacsha1 = new HMACMD5(keyBytes);
+		HMACMD5 hmac = new HMACMD5(keyBytes);
 
-		byte[] hashMessage = hmacsha1.ComputeHash(messageBytes);
+		byte[] hashMessage = hmac.ComputeHash(messageBytes);
 
 		// Dashes are removed and letters lowercased, so the 16-byte MD5 becomes 32 hex characters.
 		return BitConverter.ToString(hashMessage).Replace("-", string.Empty).ToLower();
