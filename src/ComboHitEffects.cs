@@ -9,7 +9,7 @@ public class ComboHitEffects : SingletonBehaviour<ComboHitEffects>
 	/// </summary>
 	public void CreateHit(Vector3 position, int comboCount)
 	{
-		var go = Instantiate(Resources.Load<GameObject>("Prefabs/Effects/BaseHitEffect"), position, Quaternion.identity) as GameObject;
+		var go = Instantiate(Resources.Load<GameObject>("Prefabs/Effects/BaseHitEffect"), position, Quaternion.identity);
 		go.transform.parent = transform;
 
 

@@ -36,7 +36,7 @@ public class ComboTexts : SingletonBehaviour<ComboTexts>
 	{
 
 		// Create
-		GameObject comboText = Object.Instantiate( Resources.Load<GameObject>( "Prefabs/Effects/ComboText" ), position, Quaternion.identity ) as GameObject;
+		GameObject comboText = Object.Instantiate( Resources.Load<GameObject>( "Prefabs/Effects/ComboText" ), position, Quaternion.identity );
 		comboText.transform.SetParent (base.transform);
 
 		// Set text
@@ -75,7 +75,7 @@ public class ComboTexts : SingletonBehaviour<ComboTexts>
 	{
 
 		// Create
-		GameObject comboText = Object.Instantiate( Resources.Load<GameObject>( "Prefabs/Effects/ComboText" ), position, Quaternion.identity ) as GameObject;
+		GameObject comboText = Object.Instantiate( Resources.Load<GameObject>( "Prefabs/Effects/ComboText" ), position, Quaternion.identity );
 		comboText.transform.SetParent (base.transform);
 
 		// Set text
@@ -147,7 +147,7 @@ public class ComboTexts : SingletonBehaviour<ComboTexts>
 	public GameObject CreateComboTotalText( Vector3 position, int points, ScoreType scoreType )
 	{
 		// Create
-		GameObject comboText = Object.Instantiate( Resources.Load<GameObject>( "Prefabs/Effects/ComboText" ), new Vector2( position.x, position.y + 10 ), Quaternion.identity ) as GameObject;
+		GameObject comboText = Object.Instantiate( Resources.Load<GameObject>( "Prefabs/Effects/ComboText" ), new Vector2( position.x, position.y + 10 ), Quaternion.identity );
 		comboText.transform.SetParent (base.transform);
 
 		// Set text

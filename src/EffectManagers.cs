@@ -6,7 +6,7 @@ public class EffectManagers : SingletonBehaviour<EffectManagers>
 	/// Prefabs/EffectManagers must exist under Resources, or the instantiation fails.
 	/// </summary>
 	public static EffectManagers Create(Transform parentTransform){
-		var obj = (GameObject)GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/EffectManagers"));
+		var obj = GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/EffectManagers"));
 		obj.transform.parent = parentTransform;
 		return obj.GetComponent<EffectManagers>();
 	}

@@ -20,8 +20,7 @@ public static class GUIDUtils
 		}
 		else if(Application.platform == RuntimePlatform.Android)
 		{
-			string uuid = GetAndroidUUID();
-			return uuid;
+			return GetAndroidUUID();
 		}
 
 		return GetMacAddressDesktop();

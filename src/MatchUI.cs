@@ -104,14 +104,13 @@ public class MatchUI : SingletonBehaviour<MatchUI>
 	public void AddPlayerDelegates ()
 	{
 		var player = Match.Instance.player;
-		var ui = this;
 
-		player.OnLiveLostCompleted += ui.OnLiveLost;
-		player.OnAllLivesLostForThisCharacter += ui.OnAllLivesLostForThisCharacter;
+		player.OnLiveLostCompleted += OnLiveLost;
+		player.OnAllLivesLostForThisCharacter += OnAllLivesLostForThisCharacter;
 
-		player.powerUpsController.OnPowerUpAdded += ui.OnPowerUpAdded;
-		player.powerUpsController.OnPowerUpRemoved += ui.OnPowerUpRemoved;
-		player.powerUpsController.OnPowerUpUpdate += ui.OnPowerUpUpdate;
+		player.powerUpsController.OnPowerUpAdded += OnPowerUpAdded;
+		player.powerUpsController.OnPowerUpRemoved += OnPowerUpRemoved;
+		player.powerUpsController.OnPowerUpUpdate += OnPowerUpUpdate;
 	}
 
 
@@ -126,13 +125,12 @@ public class MatchUI : SingletonBehaviour<MatchUI>
 		}
 
 		var hordeManager = Match.Instance.stageManager.hordeManager;
-		var ui = this;
-		hordeManager.OnNewHorde += ui.OnNewHorde;
-		hordeManager.OnLootStageStart += ui.OnLootStageStart;
-		hordeManager.OnLootStageUpdate += ui.OnTimeLeftUpdate;
-		hordeManager.OnHordeTimePassing += ui.OnTimeLeftUpdate;
+		hordeManager.OnNewHorde += OnNewHorde;
+		hordeManager.OnLootStageStart += OnLootStageStart;
+		hordeManager.OnLootStageUpdate += OnTimeLeftUpdate;
+		hordeManager.OnHordeTimePassing += OnTimeLeftUpdate;
 
-		MatchStats.OnChangeScore += ui.OnChangeScore;
+		MatchStats.OnChangeScore += OnChangeScore;
 	}
 
 
@@ -149,21 +147,20 @@ public class MatchUI : SingletonBehaviour<MatchUI>
 
 		var player = Match.Instance.player;
 		var hordeManager = Match.Instance.stageManager.hordeManager;
-		var ui = this;
 
-		MatchStats.OnChangeScore -= ui.OnChangeScore;
+		MatchStats.OnChangeScore -= OnChangeScore;
 
-		player.OnLiveLostCompleted -= ui.OnLiveLost;
-		player.OnAllLivesLostForThisCharacter -= ui.OnAllLivesLostForThisCharacter;
+		player.OnLiveLostCompleted -= OnLiveLost;
+		player.OnAllLivesLostForThisCharacter -= OnAllLivesLostForThisCharacter;
 
-		player.powerUpsController.OnPowerUpAdded -= ui.OnPowerUpAdded;
-		player.powerUpsController.OnPowerUpRemoved -= ui.OnPowerUpRemoved;
-		player.powerUpsController.OnPowerUpUpdate -= ui.OnPowerUpUpdate;
+		player.powerUpsController.OnPowerUpAdded -= OnPowerUpAdded;
+		player.powerUpsController.OnPowerUpRemoved -= OnPowerUpRemoved;
+		player.powerUpsController.OnPowerUpUpdate -= OnPowerUpUpdate;
 
-		hordeManager.OnNewHorde -= ui.OnNewHorde;
-		hordeManager.OnLootStageStart -= ui.OnLootStageStart;
-		hordeManager.OnLootStageUpdate -= ui.OnTimeLeftUpdate;
-		hordeManager.OnHordeTimePassing -= ui.OnTimeLeftUpdate;
+		hordeManager.OnNewHorde -= OnNewHorde;
+		hordeManager.OnLootStageStart -= OnLootStageStart;
+		hordeManager.OnLootStageUpdate -= OnTimeLeftUpdate;
+		hordeManager.OnHordeTimePassing -= OnTimeLeftUpdate;
 	}
 
 

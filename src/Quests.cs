@@ -160,9 +160,8 @@ public class Quests : SingletonBehaviour<Quests> {
     public void SaveIfChanged() {
         bool changed = false;
         foreach (var quest in currentQuests) {
-            QuestBase q = quest;
-            if (q.AmountsChanged()) {
-                q.UpdatePreviouslySavedAmounts();
+            if (quest.AmountsChanged()) {
+                quest.UpdatePreviouslySavedAmounts();
                 changed = true;
             }
         }

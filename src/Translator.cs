@@ -385,8 +385,7 @@ public class Translator
             return element + " is undefined";
         }
 
-        string result = dictionaryKeys[language][key.ToString()][element];
-		return result;
+        return dictionaryKeys[language][key.ToString()][element];
     }
 
     public bool HasDictionaryElement(TranslatorDictionaryKeys key, string element)
