@@ -45,7 +45,7 @@ public class DefaultPopup : MonoBehaviour
         // Parent is set without keeping world position, then position, scale and anchor are reset
         // to centre the image in the container.
         image.transform.SetParent(imageContainer.transform);
-        image.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
+        image.transform.localPosition = Vector3.zero;
         image.transform.localScale = Vector3.one;
         image.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
     }

@@ -20,7 +20,7 @@ public class ExceptionHandler : MonoBehaviour
 	public string exceptions = string.Empty;
 	private bool showExceptions = true;
 	
-	private Vector2 textAreaScrollPos = new Vector2(0, 0);
+	private Vector2 textAreaScrollPos = Vector2.zero;
 	
 	void Awake()
 	{
