@@ -185,7 +185,7 @@ public class AdsManager : SingletonBehaviour<AdsManager>
 			return false;
 		}
 		
-		// Unknown means no state is saved for this ad.
+		// none means no state is saved for this ad.
 		if (keepStateType != KeepStateTypes.none)
 		{
 			KeepStateBase keepState = KeepState.Create(keepStateType);

@@ -12,7 +12,7 @@ public class QuestTests
 	static QuestItemUI[] Items() { return QuestMenuUI.Instance.itemsContainer.GetComponentsInChildren<QuestItemUI>(); }
 	static string T(Translator.TranslatorKeys key) { return Translator.Instance.Translate(key); }
 
-	/// <summary>Frames outrun real time, so each waits a little for the loopback time server's reply.</summary>
+	/// <summary>Stops the connection monitor and sets the server time it reports.</summary>
 	static void SetServerTime(DateTime time)
 	{
 		var monitor = SingletonBehaviour<InternetConnectionMonitor>.Instance;
